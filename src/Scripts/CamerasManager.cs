@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Beldero.Utils;
+using MageAppCamera = CyreDorCamera;
 
 public static class CamerasManager
 {

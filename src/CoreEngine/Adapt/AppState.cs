@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using EnumLibrary;
+using static EnumLibrary;
 using FullInspector;
 
 [System.Serializable]
@@ -14,14 +14,19 @@ public enum MageAppUILang { none, en, ru, jp, fr, sp, it, pt, de, cn, kr, tr };
 [System.Serializable]
 public enum MageAppUIViewMode {
     NormalView = 0,
+    MainView = NormalView,
+    Undefined = NormalView,
     ParentalGateView = 0x1,
     CrossPromotionView = 0x2,
     BuyFullVersionView = 0x4,
     InAppView = 0x8,
     InAppActionView = 0x10,
     InfoWithInAppView = 0x20,
+    HelpView = 0x40,
     DummyView = 0x80,
     FadingView = 0x100,
+    SettingsView = 0x200,
+    InfoView = 0x400,
     PlayMakerView = 0x1000,
 }
 

@@ -5,6 +5,9 @@ using System.Text.RegularExpressions;
 using FullInspector;
 using Mage;
 using Mage.Effects;
+using CyreDorType = MageAppType;
+using CyreDorUILang = MageAppUILang;
+using CyreDorUIViewMode = MageAppUIViewMode;
 
 public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSerializer> {
   private const string assetName = "AppSettings";
@@ -359,6 +362,7 @@ public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSeri
     [InspectorOrder(6f)]
     [InspectorComment(CommentType.None, "Пауза перед завершением задачи загрузки изображений. (>=0.25 sec)")]
     public float waitBeforeCompleteImagesLoading = 0.25f;
+    public int waitAfterCompleteImagesLoading = 250;
     [InspectorOrder(0.1f)]
     [InspectorComment(CommentType.Warning, "Отключить кросс промоушен")]
     public bool disable = false;

@@ -18,6 +18,7 @@ public abstract class DLCLoader : MonoBehaviour
   [Serializable]
   public enum LoadingState
   {
+    Undefined = -1,
     None,
     Init,
     Ready,
@@ -36,8 +37,14 @@ public abstract class DLCLoader : MonoBehaviour
     BeforeFailure,
     AfterBreak,
     AfterDone,
-    AfterFailure
+    AfterFailure,
+    Failed = AfterBreak,
+    Succeed = AfterDone
   }
+
+  public static float delayBetweenLoadItem = 0.2f;
+  public static int maxConnection = 5;
+  public static float timeoutInLoadingItem = 5;
 
   public static void RunLoader<T>(
     Dictionary<string, string> loaderParams,

@@ -58,7 +58,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
     {
         get 
         {
-            List<CP31AppInfo> seqApp = appDataHolder.GetSequenceApp(AppState.Instance.CurrentLang);
+            List<string> seqApp = appDataHolder.GetSequenceApp(AppState.Instance.CurrentLang);
             if (seqApp.Count < 2)
                 return true;
             return false;

@@ -1,0 +1,2 @@
+[System.Serializable]
+public enum CyreDorAndroidStore { None, GooglePlay, Amazon, Samsung }

@@ -1,0 +1,2 @@
+[System.Serializable]
+public enum CyreDorCategory { Kids, Education, Entertainment, Games }

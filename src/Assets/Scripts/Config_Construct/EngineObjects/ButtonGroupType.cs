@@ -1,0 +1,4 @@
+namespace EngineObjects
+{
+	public enum ButtonGroupType { Common, Draggable, Interface, PlayButton, Special }
+}

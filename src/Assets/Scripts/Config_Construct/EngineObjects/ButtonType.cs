@@ -1,0 +1,4 @@
+namespace EngineObjects
+{
+	public enum ButtonType { PushButton, RadioButton, TactButton }
+}

@@ -1,0 +1,6 @@
+public enum CPStampAction
+{
+    Enabled,
+    Show,
+    RemoteUpdateData
+}

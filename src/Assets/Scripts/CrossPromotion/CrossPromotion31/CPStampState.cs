@@ -1,0 +1,6 @@
+[System.Serializable]
+public struct CPStampState
+{
+    public bool enabled;
+    public bool show;
+}

@@ -1,0 +1,4 @@
+public class GFVController : GlobalSingletonBehaviourStd<GFVController> {
+    public void RealaseUIView() {
+    }
+}

@@ -1,0 +1,2 @@
+public class IAPProxyService : GlobalSingletonBehaviourStd<IAPProxyService> {
+}

@@ -1,0 +1,2 @@
+[System.Serializable]
+public enum MageAppType { Full, Lite, Single, NONE }

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class CloseUIView : ButtonWidget {
+	public GameObject uiView;
+	public MageAppUIViewMode viewMode = MageAppUIViewMode.DummyView;
+
+	protected override bool DoBreakTouch() {
+		return base.DoBreakTouch() || uiView == null || !uiView.activeSelf;
+	}
+
+	protected override void DoTouch() {
+		AppState.Instance.UIViewMode &= ~viewMode;
+		uiView.SetActive(false);
+	}
+}

@@ -1,0 +1,5 @@
+namespace Mage.Effects
+{
+  [System.Serializable]
+  public enum MageAppFadingMode { In, Out, OutContinued }
+}

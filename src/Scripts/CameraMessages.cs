@@ -1,0 +1,1 @@
+public enum CameraMessages { CameraIsStabilizied, PlaceFloatingObjects }

@@ -1,0 +1,1 @@
+public enum DeviceAspectRatio { Unknown, FourToThree, ThreeToTwo, SixteenToTen, SixteenToNine }

@@ -1,0 +1,1 @@
+public enum DeviceInterfaceType { Unknown, BigDevice, SmallDevice }

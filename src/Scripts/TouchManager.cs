@@ -1,0 +1,4 @@
+public static class TouchManager
+{
+	public enum TouchType { Tap, Pan, Swipe }
+}
