@@ -5,13 +5,13 @@ using UnityEngine;
 
 public static class BookScene
 {
-    // a quad mesh of w x h units in the XY plane, as the scene's planes are
+    // a quad mesh of w x h units in the XY plane, vertices as Unity's Quad orders them (the top two last)
     public static Mesh Quad(float w, float h)
     {
         var m = new Mesh { name = "Quad" };
-        m.vertices = new[] { new Vector3(-w / 2, -h / 2, 0), new Vector3(w / 2, h / 2, 0), new Vector3(w / 2, -h / 2, 0), new Vector3(-w / 2, h / 2, 0) };
-        m.uv = new[] { new Vector2(0, 0), new Vector2(1, 1), new Vector2(1, 0), new Vector2(0, 1) };
-        m.triangles = new[] { 0, 1, 2, 1, 0, 3 };
+        m.vertices = new[] { new Vector3(-w / 2, -h / 2, 0), new Vector3(w / 2, -h / 2, 0), new Vector3(-w / 2, h / 2, 0), new Vector3(w / 2, h / 2, 0) };
+        m.uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
+        m.triangles = new[] { 0, 3, 1, 3, 0, 2 };
         return m;
     }
 
@@ -35,6 +35,59 @@ public static class BookScene
         return g;
     }
 
+    static readonly string[] PackNames = { "01_Na_doroge", "02_Na_stroike", "03_Na_slugbe", "04_Transport", "05_Na_vode", "06_V_vozduhe", "07_Promo" };
+
+    // the main screen: background, top bar with the pack tiles, bottom bar, the ten page previews, the swipe band,
+    // and the floating buttons (in the containers object that GameController shows when the previews are in)
+    static void MainScreen(Transform containers)
+    {
+        Plane("background", null, 0, 0, 200, 2048, 1536).AddComponent<BckgScaler>();
+
+        var topBar = Plane("top_bar", null, 0, 618, 10, 2048, 300);
+        topBar.AddComponent<BarController>().barType = EnumLibrary.BarType.TopMain;
+        for (int i = 0; i < PackNames.Length; i++)
+        {
+            var tile = Plane("pack_" + PackNames[i], topBar.transform, -870 + i * 290, 0, -1, 260, 260, null, true);
+            Plane("headlight", tile.transform, 0, -110, -1, 120, 40, "UI/Design/Headlight/headlight");
+            Plane("cover", tile.transform, 0, 20, -0.5f, 240, 200);
+            Node("Title", tile.transform, 0, 120, -1);
+            var packName = (PacksManager.NamesEnum)(i + 1);
+            if (packName == PacksManager.NamesEnum._07_Promo)
+            {
+                var promo = tile.AddComponent<PromoPackController>();
+                promo.shiningObj = Plane("shining", tile.transform, 0, 0, -0.2f, 300, 300);
+                promo.parentTr = Node("promo_place", null, 0, -60, 0).transform;
+                promo.packName = packName;
+            }
+            else tile.AddComponent<PackController>().packName = packName;
+        }
+        Node("ForPreview", null, 0, 440, 0);
+
+        Plane("bottom_bar", null, 0, -693, 10, 2048, 150).AddComponent<BarController>().barType = EnumLibrary.BarType.Bottom;
+
+        // two rows of five between the bars
+        var previews = Node("previews", null);
+        for (int n = 1; n <= 10; n++)
+            Plane(n.ToString(), previews.transform, -800 + (n - 1) % 5 * 400, n <= 5 ? 196 : -346, 5, 360, 270, null, true)
+                .AddComponent<PagePreviewController>();
+
+        Node("packs_swipe", null).AddComponent<PacksSwipeController>();
+
+        Floating("btnHome", containers, -940, 690, ObjectAnchor.UpperLeft);
+        Floating("btnSettings", containers, -940, -690, ObjectAnchor.LowerLeft);
+    }
+
+    // a button that keeps its place at a screen corner whatever the aspect
+    static GameObject Floating(string name, Transform parent, float x, float y, ObjectAnchor anchor)
+    {
+        var g = Plane(name, parent, x, y, -5, 120, 120, null, true);
+        var attach = g.AddComponent<AttachToScreenSide>();
+        attach.connectedCamera = CameraType.Main;
+        attach.anchor = anchor;
+        attach.animateMovement = true;
+        return g;
+    }
+
     public static void Build()
     {
         // GameController wakes before the camera reports that it is set (Unity's script execution order)
@@ -46,7 +99,9 @@ public static class BookScene
         game.lockerObj = locker;
         game.containersObj = containers;
 
-        // the camera: 768 units half-height on 4:3, 680 on the wider screens (as PuzzleCamera lays out)
+        MainScreen(containers.transform);
+
+        // the camera: 768 units half-height on 4:3, 680 on the wider screens (as PuzzleCamera lays out), top aligned
         var camObj = Node("Main Camera", null, 0, 0, -100);
         camObj.tag = "MainCamera";
         var cam = camObj.AddComponent<Camera>();
@@ -56,7 +111,7 @@ public static class BookScene
         cam.farClipPlane = 1000;
         var sizer = camObj.AddComponent<CameraSizeController>();
         sizer.cameraType = CameraType.Main;
-        sizer.anchor = ObjectAnchor.MiddleCenter;
+        sizer.anchor = ObjectAnchor.UpperCenter;
         sizer.exceptionList = new List<CameraSizeController.CameraSizeException>
         {
             new CameraSizeController.CameraSizeException

@@ -109,7 +109,7 @@ public static class Player
             var tex = r.sharedMaterial != null ? r.sharedMaterial.mainTexture : null;
             var alpha = r.sharedMaterial != null && r.sharedMaterial.HasProperty("_Color") ? r.sharedMaterial.color.a : 1f;
             output.WriteLine(string.Format(Inv, "  {0} pos {1} scale {2}{3} alpha {4:0.##}{5}", t.name, t.position, t.lossyScale,
-                tex != null ? " texture " + tex.name : "", alpha, tm != null ? " text \"" + tm.text.Replace("\n", "\\n") + "\"" : ""));
+                tex != null ? " texture " + (Host.AssetPath(tex) ?? tex.name) : "", alpha, tm != null ? " text \"" + tm.text.Replace("\n", "\\n") + "\"" : ""));
         }
     }
 

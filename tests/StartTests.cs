@@ -9,13 +9,18 @@ public class StartTests : GameTest
     [Fact]
     public void StartUpCreatesTheServicesAndFitsTheCameraToTheScreen()
     {
+        int stabilized = 0;
+        var packs = new List<PacksManager.NamesEnum>();
+        Messenger.AddListener("CameraIsStabilizied", () => stabilized++);
+        Messenger.AddListener<PacksManager.NamesEnum, TouchManager.TouchType>("ActivateNewPack", (p, t) => packs.Add(p));
         Player.Start(1024, 768);
         foreach (var name in new[] { "_auto_AppState", "_auto_AppDomainController", "_auto_CPStateController" })
             Assert.NotNull(GameObject.Find(name));
         Assert.Null(GameObject.Find("_auto_GFVController"));
         Assert.Equal(768, Camera.main.orthographicSize);
         Assert.Equal(DeviceInterfaceType.BigDevice, CamerasManager.DeviceType);
-        Assert.True(Field<bool>(Object.FindObjectOfType<GameController>(), "_waitForPreviews"));
+        Assert.Equal(1, stabilized);
+        Assert.Equal(new[] { PacksManager.FreePack }, packs);
         NoErrors();
 
         Host.Reset();

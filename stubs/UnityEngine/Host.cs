@@ -28,6 +28,13 @@ namespace UnityEngine.StandIn
         public static SystemLanguage SystemLanguage { get { return Application.systemLanguage; } set { Application.systemLanguage = value; } }
         public static bool QuitRequested { get { return Application._quit; } }
 
+        // the Resources path an asset was loaded from (null for objects made at run time)
+        public static string AssetPath(Object asset)
+        {
+            string path;
+            return asset != null && Resources.Paths.TryGetValue(asset, out path) ? path : null;
+        }
+
         public static void RegisterScene(int buildIndex, Action builder) { Engine.SceneBuilders[buildIndex] = builder; }
         public static void LoadScene(int buildIndex) { Engine.LoadSceneNow(buildIndex); }
 

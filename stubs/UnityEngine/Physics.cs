@@ -13,18 +13,33 @@ namespace UnityEngine
         internal virtual Bounds LocalBox() { return new Bounds(); }
         public Bounds bounds { get { return Renderer.WorldBounds(transform, LocalBox()); } }
 
+        // the box as an oriented box in world space (a flattened box cannot be hit across its zero side);
+        // as in Unity, a ray that starts inside the box does not hit it
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
             var t = transform;
-            // the ray in the collider's local space; a unit world step maps to a local step, so distances agree
-            Vector3 o = t.InverseTransformPoint(ray.origin);
-            Vector3 d = t.InverseTransformVector(ray.direction);
-            float dist, m = d.magnitude;
-            if (m == 0 || !LocalBox().IntersectRay(new Ray(o, d), out dist)) return false;
-            dist /= m;
-            if (dist > maxDistance) return false;
-            hitInfo = new RaycastHit { collider = this, distance = dist, point = ray.GetPoint(dist) };
+            Bounds box = LocalBox();
+            Vector3 c = t.TransformPoint(box.center), p = c - ray.origin;
+            Vector3 half = Vector3.Scale(t.lossyScale, box.extents);
+            Quaternion r = t.rotation;
+            Vector3[] axes = { r * Vector3.right, r * Vector3.up, r * Vector3.forward };
+            double tmin = double.NegativeInfinity, tmax = double.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                double e = Vector3.Dot(axes[i], p), f = Vector3.Dot(axes[i], ray.direction), h = System.Math.Abs(half[i]);
+                if (System.Math.Abs(f) > 1e-9)
+                {
+                    double t1 = (e + h) / f, t2 = (e - h) / f;
+                    if (t1 > t2) { double x = t1; t1 = t2; t2 = x; }
+                    tmin = System.Math.Max(tmin, t1);
+                    tmax = System.Math.Min(tmax, t2);
+                    if (tmin > tmax) return false;
+                }
+                else if (-e - h > 0 || -e + h < 0 || h == 0) return false;
+            }
+            if (tmin < 0 || tmin > maxDistance) return false;
+            hitInfo = new RaycastHit { collider = this, distance = (float)tmin, point = ray.GetPoint((float)tmin) };
             return true;
         }
     }

@@ -234,15 +234,15 @@ namespace UnityEngine
         }
         internal override Object ShallowCopy() { return Copy(); }
 
-        // Unity's built-in "Quad": 1x1 in the XY plane, facing -Z
-        internal static Mesh Quad()
+        // Unity's built-in "Quad" (1x1 in the XY plane, facing -Z), or a w x h one
+        internal static Mesh Quad(float w = 1, float h = 1)
         {
             return new Mesh
             {
                 name = "Quad",
-                vertices = new[] { new Vector3(-0.5f, -0.5f, 0), new Vector3(0.5f, 0.5f, 0), new Vector3(0.5f, -0.5f, 0), new Vector3(-0.5f, 0.5f, 0) },
-                uv = new[] { new Vector2(0, 0), new Vector2(1, 1), new Vector2(1, 0), new Vector2(0, 1) },
-                triangles = new[] { 0, 1, 2, 1, 0, 3 },
+                vertices = new[] { new Vector3(-w / 2, -h / 2, 0), new Vector3(w / 2, -h / 2, 0), new Vector3(-w / 2, h / 2, 0), new Vector3(w / 2, h / 2, 0) },
+                uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) },
+                triangles = new[] { 0, 3, 1, 3, 0, 2 },
             };
         }
     }

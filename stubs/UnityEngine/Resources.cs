@@ -43,6 +43,7 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+        internal static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Object, string> Paths = new System.Runtime.CompilerServices.ConditionalWeakTable<Object, string>();
         static readonly string[] TextExt = { ".txt", ".xml", ".json", ".bytes", ".csv", ".html", ".htm", ".yaml" };
         internal static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
         internal static void Reset() { _cache.Clear(); }
@@ -71,6 +72,7 @@ namespace UnityEngine
                 {
                     o = LoadFile(f, kind, stem);
                     _cache[f] = o;
+                    Paths.AddOrUpdate(o, path);
                 }
                 return o;
             }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class IAPUILinkedLock : ButtonWidget
+{
+	public string productId;
+	public GameObject lockButton;
+}
