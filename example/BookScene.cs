@@ -73,8 +73,47 @@ public static class BookScene
 
         Node("packs_swipe", null).AddComponent<PacksSwipeController>();
 
-        Floating("btnHome", containers, -940, 690, ObjectAnchor.UpperLeft);
+        Floating("btnHome", containers, -940, 690, ObjectAnchor.UpperLeft).AddComponent<HomeBtnController>();
         Floating("btnSettings", containers, -940, -690, ObjectAnchor.LowerLeft);
+    }
+
+    // the reader: the two page planes and the divider strip, the verse block, the reader's top frame,
+    // the bookmark for each kind of device, and the ad fader
+    static void Reader()
+    {
+        var reader = Node("reader", null, 0, 150, 20);
+        reader.AddComponent<BoxCollider>().size = new Vector3(2048, 1236, 1);
+        Plane("page1", reader.transform, 0, 0, 0, 2048, 1236);
+        Plane("page2", reader.transform, 0, 0, 0, 2048, 1236);
+        Plane("divider", reader.transform, 0, 0, -1, 40, 1236);
+        reader.AddComponent<PageController>();
+
+        var text = Node("text", null, 0, 900, -2);
+        Plane("background", text.transform, 0, 0, 0, 760, 200);
+        Plane("frame", text.transform, 0, 100, -0.5f, 600, 80);
+        var verse = Node("verse", text.transform, 0, 0, -1);
+        verse.AddComponent<MeshRenderer>();
+        var mesh = verse.AddComponent<TextMesh>();
+        mesh.text = "";
+        mesh.characterSize = 40;
+        mesh.anchor = TextAnchor.LowerLeft;
+        text.AddComponent<TextController>();
+
+        var topReader = Node("top_reader", null, 0, 720, -1);
+        Plane("topframe_middle", topReader.transform, 0, 0, 0, 1200, 100);
+        Plane("topframe_right", topReader.transform, 880, 0, 0, 300, 100);
+        topReader.AddComponent<BarController>().barType = EnumLibrary.BarType.TopReader;
+
+        foreach (var device in new[] { DeviceInterfaceType.BigDevice, DeviceInterfaceType.SmallDevice })
+        {
+            var marker = Plane(device == DeviceInterfaceType.BigDevice ? "bookmark" : "bookmark_side", null, -2000, -2000, -3, 220, 180);
+            marker.AddComponent<EmptyButtonWidget>();
+            marker.AddComponent<MarkerController>().markerType = device;
+        }
+
+        var fading = Plane("ad_fading", null, 0, 0, -60, 4096, 4096);
+        fading.GetComponent<Renderer>().sharedMaterial.color = new Color(0, 0, 0, 0);
+        Node("ShowAd", null).AddComponent<ShowAd>().fading = fading;
     }
 
     // a button that keeps its place at a screen corner whatever the aspect
@@ -100,6 +139,7 @@ public static class BookScene
         game.containersObj = containers;
 
         MainScreen(containers.transform);
+        Reader();
 
         // the camera: 768 units half-height on 4:3, 680 on the wider screens (as PuzzleCamera lays out), top aligned
         var camObj = Node("Main Camera", null, 0, 0, -100);

@@ -59,10 +59,14 @@ public static class Player
         return true;
     }
 
+    // the finger first creeps a few pixels, as a real one does before the drag takes off
     public static void DragAt(Vector2 from, Vector2 to, int steps = 10)
     {
         Host.TouchDown(from.x, from.y);
         Host.Step(2);
+        Vector2 creep = from + (to - from).normalized * 4;
+        Host.TouchMove(creep.x, creep.y);
+        Host.Step(1);
         for (int i = 1; i <= steps; i++)
         {
             Vector2 p = Vector2.Lerp(from, to, (float)i / steps);

@@ -1,3 +1,4 @@
+global using ShadersKeeper = TextureLoader.Shaders;
 using UnityEngine;
 using Holoville.HOTween;
 using System;

@@ -49,14 +49,14 @@ namespace UnityEngine
         public void Play()
         {
             if (clip == null) return;
-            Debug.Log("[Audio] " + clip.name + " on '" + name + "' volume " + volume.ToString("0.##", Mathf.Inv) + (loop ? " loop" : ""));
+            Debug.Log("[Audio] " + (StandIn.Host.AssetPath(clip) ?? clip.name) + " on '" + name + "' volume " + volume.ToString("0.##", Mathf.Inv) + (loop ? " loop" : ""));
             _playing = true; _paused = false; _time = 0;
             if (!Engine.PlayingAudio.Contains(this)) Engine.PlayingAudio.Add(this);
         }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale)
         {
-            if (c != null) Debug.Log("[Audio] " + c.name + " on '" + name + "' volume " + (volume * volumeScale).ToString("0.##", Mathf.Inv) + " one shot");
+            if (c != null) Debug.Log("[Audio] " + (StandIn.Host.AssetPath(c) ?? c.name) + " on '" + name + "' volume " + (volume * volumeScale).ToString("0.##", Mathf.Inv) + " one shot");
         }
         public void Stop() { _playing = false; _paused = false; _time = 0; Engine.PlayingAudio.Remove(this); }
         public void Pause() { _paused = true; }

@@ -16,7 +16,7 @@ public static class EnumLibrary
         PreparationEnded
     }
 
-    public enum ScreenType { Main, Reader, Puzzle, Home }
+    public enum ScreenType { Main, Reader, Puzzle }
 
     public enum SettingsEnum { None, Music, CarSounds, Voice }
 

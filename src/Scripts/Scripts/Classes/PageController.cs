@@ -518,7 +518,7 @@ public class PageController : MonoBehaviour {
 	
 	private void GoHome(EnumLibrary.ScreenType scrType) {
 		switch (scrType) {
-		case EnumLibrary.ScreenType.Home:
+		case EnumLibrary.ScreenType.Main:
 			StopAllSounds(_activePageIndex, _wocSettings.changingSceneTime * 0.7f);
 			
 			Vector3 fiakerTarget = _centerTarget;
