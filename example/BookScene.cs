@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class BookScene
+public static partial class BookScene
 {
     // a quad mesh of w x h units in the XY plane, vertices as Unity's Quad orders them (the top two last)
     public static Mesh Quad(float w, float h)
