@@ -59,8 +59,9 @@ public static class Player
         return true;
     }
 
-    // the finger first creeps a few pixels, as a real one does before the drag takes off
-    public static void DragAt(Vector2 from, Vector2 to, int steps = 10)
+    // the finger first creeps a few pixels, as a real one does before the drag takes off; a drag takes its time
+    // (two thirds of a second), a swipe is a quick flick
+    public static void DragAt(Vector2 from, Vector2 to, int steps = 20, int framesPerStep = 2)
     {
         Host.TouchDown(from.x, from.y);
         Host.Step(2);
@@ -71,7 +72,7 @@ public static class Player
         {
             Vector2 p = Vector2.Lerp(from, to, (float)i / steps);
             Host.TouchMove(p.x, p.y);
-            Host.Step(1);
+            Host.Step(framesPerStep);
         }
         Host.TouchUp(to.x, to.y);
         Host.Step(2);
@@ -91,7 +92,7 @@ public static class Player
         Vector2 d = direction == "left" ? new Vector2(-300, 0) : direction == "right" ? new Vector2(300, 0)
             : direction == "up" ? new Vector2(0, 300) : new Vector2(0, -300);
         Vector2 from = start ?? new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f) - d / 2;
-        DragAt(from, from + d, 5);
+        DragAt(from, from + d, 5, 1);
     }
 
     public static void Key(KeyCode key)

@@ -47,6 +47,12 @@ public static class TextureLoader{
 				return _alphaShader;
 			}
 		}
+
+		public static void SetAlphaShader(Material mat){
+			if(mat != null && mat.shader != AlphaShader){
+				mat.shader = AlphaShader;
+			}
+		}
 	}
 
 	public static Vector2 TextureSizeInUnits(GameObject textureObj){

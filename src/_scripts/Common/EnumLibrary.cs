@@ -20,7 +20,7 @@ public static class EnumLibrary
 
     public enum SettingsEnum { None, Music, CarSounds, Voice }
 
-    public enum ChangingSettingMode { Immediately, WithoutDelay, InASpecificTime }
+    public enum ChangingSettingMode { WithoutDelay, InASpecificTime, Immediately = WithoutDelay }
 
     public enum BarType { TopMain, TopReader, Bottom }
 
