@@ -42,6 +42,7 @@ public static partial class BookScene
         var open = containers.Find("btnSettings").gameObject.AddComponent<OpenUIView>();
         open.uiView = view;
         open.viewMode = MageAppUIViewMode.SettingsView;
+        Language(view.transform);
         view.SetActive(false);
     }
 }

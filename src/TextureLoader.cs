@@ -48,6 +48,16 @@ public static class TextureLoader{
 			}
 		}
 
+		private static Shader _hsvShader;
+		public static Shader HSVShader{
+			get{
+				if(_hsvShader == null){
+					_hsvShader = Shader.Find("Unlit/AlphaSelfIllumHSV");
+				}
+				return _hsvShader;
+			}
+		}
+
 		public static void SetAlphaShader(Material mat){
 			if(mat != null && mat.shader != AlphaShader){
 				mat.shader = AlphaShader;

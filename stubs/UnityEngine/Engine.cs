@@ -50,21 +50,19 @@ namespace UnityEngine
         }
         internal static bool IsAsset(GameObject g) { return g._isAsset; }
 
+        // a name, or a path "a/b" matched upwards from the object ("/a/b": a is a root object); active objects only
         internal static GameObject Find(string name)
         {
-            if (name.Contains("/"))
+            bool rooted = name.StartsWith("/");
+            var parts = name.TrimStart('/').Split('/');
+            foreach (var g in SceneObjects())
             {
-                string path = name.TrimStart('/');
-                string first = path.Split('/')[0];
-                foreach (var g in SceneObjects())
-                    if (g._transform._parent == null && g.name == first && g.activeInHierarchy)
-                    {
-                        var t = path == first ? g._transform : g._transform.Find(path.Substring(first.Length + 1));
-                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                    }
-                return null;
+                if (g.name != parts[parts.Length - 1] || !g.activeInHierarchy) continue;
+                var t = g._transform;
+                int i = parts.Length - 1;
+                while (i > 0 && t._parent != null && t._parent.gameObject.name == parts[i - 1]) { t = t._parent; i--; }
+                if (i == 0 && (!rooted || t._parent == null)) return g;
             }
-            foreach (var g in SceneObjects()) if (g.name == name && g.activeInHierarchy) return g;
             return null;
         }
 

@@ -1,0 +1,7 @@
+namespace EngineObjects
+{
+	public static class EnumLib
+	{
+		public enum SystemLanguage { en }
+	}
+}
