@@ -16,10 +16,10 @@ public static partial class BookScene
     {
         var block = Node("lang_block", view, -700, 0, -10);
         var selection = Node("LangSelection", block.transform);
-        selection.AddComponent<BoxCollider>().size = new Vector3(220, 70, 1);
+        selection.AddComponent<BoxCollider>().size = new Vector3(220, 70, 0);
         var list = selection.AddComponent<BoxCollider>();
         list.center = new Vector3(10, -390, 0);
-        list.size = new Vector3(260, 860, 1);
+        list.size = new Vector3(260, 860, 0);
         var form = Node("form", block.transform, 0, 0, 1);
         var lang = selection.AddComponent<LangSelection>();
         lang.formTopRend = Plane("form_top", form.transform, 0, 40, 0, 240, 20).GetComponent<Renderer>();
@@ -29,12 +29,12 @@ public static partial class BookScene
         foreach (var l in LangOrder) Plane(l.ToString(), lang.langsPTr, 0, 0, 0, 200, 60);
         lang.langOrder = LangOrder;
         var locker = Node("lang_locker", block.transform, 0, -390, -5);
-        locker.AddComponent<BoxCollider>().size = new Vector3(300, 900, 1);
+        locker.AddComponent<BoxCollider>().size = new Vector3(300, 900, 0);
         locker.SetActive(false);
         lang.lockerObj = locker;
 
         var selectLocker = Node("lang_select_locker", block.transform, 0, 0, -6);
-        selectLocker.AddComponent<BoxCollider>().size = new Vector3(240, 80, 1);
+        selectLocker.AddComponent<BoxCollider>().size = new Vector3(240, 80, 0);
         var opener = Plane("lang_opener", view, -900, 100, -2, 100, 100, null, true).AddComponent<SettingsLangOpener>();
         opener.blocks = new[]
         {

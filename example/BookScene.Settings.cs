@@ -16,14 +16,14 @@ public static partial class BookScene
 
         var view = Plane("settings", null, 0, 618, -20, 2048, 300, null, true);
         var locker = Node("settings_locker", view.transform, 0, 0, -10);
-        locker.AddComponent<BoxCollider>().size = new Vector3(2048, 300, 1);
+        locker.AddComponent<BoxCollider>().size = new Vector3(2048, 300, 0);
         locker.SetActive(false);
         var settings = new[] { EnumLibrary.SettingsEnum.Music, EnumLibrary.SettingsEnum.CarSounds, EnumLibrary.SettingsEnum.Voice };
         for (int i = 0; i < settings.Length; i++)
         {
             var slider = Node(settings[i] + "_slider", view.transform, 0, 100 - i * 90, -1);
-            slider.AddComponent<BoxCollider>().size = new Vector3(700, 70, 1);
-            slider.AddComponent<BoxCollider>().size = new Vector3(600, 60, 1);
+            slider.AddComponent<BoxCollider>().size = new Vector3(700, 70, 0);
+            slider.AddComponent<BoxCollider>().size = new Vector3(600, 60, 0);
             Plane("active", slider.transform, 0, 0, 0, 600, 20);
             Plane("touchEffect", slider.transform, 0, 0, -0.5f, 700, 70);
             Plane("button", slider.transform, 0, 0, -1, 60, 60);
@@ -43,6 +43,7 @@ public static partial class BookScene
         open.uiView = view;
         open.viewMode = MageAppUIViewMode.SettingsView;
         Language(view.transform);
+        Links(view.transform);
         view.SetActive(false);
     }
 }

@@ -31,7 +31,7 @@ public static partial class BookScene
         var r = g.AddComponent<MeshRenderer>();
         r.sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { name = name };
         if (texture != null) r.sharedMaterial.mainTexture = Resources.Load<Texture2D>(texture);
-        if (collider) g.AddComponent<BoxCollider>().size = new Vector3(w, h, 1);
+        if (collider) g.AddComponent<BoxCollider>().size = new Vector3(w, h, 0);
         return g;
     }
 
@@ -82,7 +82,7 @@ public static partial class BookScene
     static void Reader()
     {
         var reader = Node("reader", null, 0, 150, 20);
-        reader.AddComponent<BoxCollider>().size = new Vector3(2048, 1236, 1);
+        reader.AddComponent<BoxCollider>().size = new Vector3(2048, 1236, 0);
         Plane("page1", reader.transform, 0, 0, 0, 2048, 1236);
         Plane("page2", reader.transform, 0, 0, 0, 2048, 1236);
         Plane("divider", reader.transform, 0, 0, -1, 40, 1236);
@@ -133,7 +133,7 @@ public static partial class BookScene
         var gameObj = Node("GameController", null);
         var containers = Node("containers", null);
         var locker = Node("locker", null, 0, 0, -50);
-        locker.AddComponent<BoxCollider>().size = new Vector3(8192, 8192, 1);
+        locker.AddComponent<BoxCollider>().size = new Vector3(8192, 8192, 0);
         var game = gameObj.AddComponent<GameController>();
         game.lockerObj = locker;
         game.containersObj = containers;

@@ -95,6 +95,28 @@ public static class Player
         DragAt(from, from + d, 5, 1);
     }
 
+    // a slow slide of two fingers side by side, 200 pixels through the middle of the screen
+    public static void Swipe2(string direction)
+    {
+        Vector2 d = direction == "left" ? new Vector2(-200, 0) : direction == "right" ? new Vector2(200, 0)
+            : direction == "up" ? new Vector2(0, 200) : new Vector2(0, -200);
+        Vector2 from = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f) - d / 2, gap = new Vector2(120, 0);
+        Host.TouchDown(from.x, from.y, 0);
+        Host.TouchDown(from.x + gap.x, from.y, 1);
+        Host.Step(2);
+        for (int i = 1; i <= 10; i++)
+        {
+            Vector2 p = from + d * (i / 10f);
+            Host.TouchMove(p.x, p.y, 0);
+            Host.TouchMove(p.x + gap.x, p.y, 1);
+            Host.Step(2);
+        }
+        Vector2 end = from + d;
+        Host.TouchUp(end.x, end.y, 0);
+        Host.TouchUp(end.x + gap.x, end.y, 1);
+        Host.Step(2);
+    }
+
     public static void Key(KeyCode key)
     {
         Host.Key(key);
@@ -129,6 +151,7 @@ public static class Player
                 if (!Tap(string.Join(" ", w, 1, w.Length - 1))) output.WriteLine("no active object named " + string.Join(" ", w, 1, w.Length - 1));
                 break;
             case "swipe": Swipe(w[1]); break;
+            case "swipe2": Swipe2(w[1]); break;
             case "drag":
                 if (!Drag(string.Join(" ", w, 1, w.Length - 3), float.Parse(w[w.Length - 2], Inv), float.Parse(w[w.Length - 1], Inv)))
                     output.WriteLine("no active object named " + string.Join(" ", w, 1, w.Length - 3));

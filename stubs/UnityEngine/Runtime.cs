@@ -62,6 +62,7 @@ namespace UnityEngine
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int loadedLevel { get; internal set; }
         public static string version = "1.0";
+        public static string productName = "World of Cars";
         public static void OpenURL(string url) { Debug.Log("[OpenURL] " + url); }
         public static void Quit() { _quit = true; Debug.Log("[Quit]"); }
         [Obsolete] public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
@@ -72,7 +73,7 @@ namespace UnityEngine
         public static string deviceModel { get { return "StandIn"; } }
         public static string deviceName { get { return Environment.MachineName; } }
         public static string deviceUniqueIdentifier { get { return "standin-device"; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+        public static string operatingSystem { get { return "Android OS (stand-in)"; } }
         public static string processorType { get { return "x86_64"; } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
         public static int systemMemorySize { get { return 2048; } }

@@ -118,6 +118,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
                 _appLinkLocal[appKey] = false;
                 MgCommonUtils.GetAppInStore(appId);
             }
+            return true;
         }
                 
         return false;
@@ -188,7 +189,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
 
     private void Start()
     {
-        MgCoroutineHelper.WaitThenCallback(7, () => RefreshAppLinks());
+        StartCoroutine(MgCoroutineHelper.WaitThenCallback(7, () => RefreshAppLinks()));
     }
 
     private void OnApplicationPause(bool pauseStatus)
@@ -198,7 +199,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
 
         if (!_refreshStatus)
             return;
-        MgCoroutineHelper.WaitThenCallback(3, () => RefreshAppLinks());
+        StartCoroutine(MgCoroutineHelper.WaitThenCallback(3, () => RefreshAppLinks()));
     }
     #endregion
 }
