@@ -1,0 +1,5 @@
+public class GFVCloseButton : ButtonWidget {
+    protected override void DoTouch() {
+        GlobalSingletonBehaviourStd<GFVController>.Instance.RealaseUIView();
+    }
+}
