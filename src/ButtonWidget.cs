@@ -1,3 +1,4 @@
+global using ButtonWidgetStd = ButtonWidget;
 using UnityEngine;
 
 public class ButtonWidget : MonoBehaviour {

@@ -1,6 +1,6 @@
 // Stand-in for Unity's camera and rendering objects. Nothing is drawn: Camera does the exact screen<->world
 // maths, Renderer.bounds comes from the MeshFilter's mesh and the transform, Material keeps its properties,
-// Texture2D reads its size from PNG/JPEG data.
+// Texture2D reads its size from PNG/JPEG data; AnimationEvent carries an animation clip's event parameters.
 using System;
 using System.Collections.Generic;
 
@@ -363,5 +363,13 @@ namespace UnityEngine
         internal float _normalizedTime;
         public bool IsName(string name) { return _name == name || (_name != null && _name.EndsWith("." + name)); }
         public float normalizedTime { get { return _normalizedTime; } }
+    }
+
+    // the event an animation clip sends to its object's scripts
+    public sealed class AnimationEvent
+    {
+        public string stringParameter { get; set; }
+        public float floatParameter { get; set; }
+        public int intParameter { get; set; }
     }
 }

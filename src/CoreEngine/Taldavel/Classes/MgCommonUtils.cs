@@ -69,6 +69,20 @@ namespace MageTools
             return 2f * cam.orthographicSize / Screen.height;
         }
 
+        // puts a plane over the whole view of the (orthographic) camera: z units past its near plane (front), or z units short of its far plane
+        public static void SetObjectPlane(GameObject obj, bool front, Camera cam, float z)
+        {
+            Transform camTr = cam.transform;
+            obj.transform.position = camTr.position + camTr.forward * (front ? cam.nearClipPlane + z : cam.farClipPlane - z);
+            Renderer rend = obj.GetComponent<Renderer>();
+            if (rend != null)
+            {
+                Vector3 size = rend.bounds.size;
+                Vector3 scl = obj.transform.localScale;
+                obj.transform.localScale = new Vector3(scl.x * 2f * cam.orthographicSize * cam.aspect / size.x, scl.y * 2f * cam.orthographicSize / size.y, scl.z);
+            }
+        }
+
         public static string GetAppLocalUri(string appId)
         {
             return appId;

@@ -5,11 +5,11 @@ public class CloseUIView : ButtonWidget {
 	public MageAppUIViewMode viewMode = MageAppUIViewMode.DummyView;
 
 	protected override bool DoBreakTouch() {
-		return base.DoBreakTouch() || uiView == null || !uiView.activeSelf;
+		return base.DoBreakTouch() || uiView == null;
 	}
 
 	protected override void DoTouch() {
 		AppState.Instance.UIViewMode &= ~viewMode;
-		uiView.SetActive(false);
+		Destroy(uiView);
 	}
 }

@@ -8,8 +8,11 @@ public class OpenUIView : ButtonWidget {
 		return base.DoBreakTouch() || AppState.Instance.IsShowUIView || uiView == null;
 	}
 
+	// the view is made from its template in the UI container, under the name UIViewRecognizer looks for
 	protected override void DoTouch() {
-		uiView.SetActive(true);
+		GameObject view = Instantiate(uiView, AppState.Instance.UIContainer.transform);
+		view.name = uiView.name;
+		view.SetActive(true);
 		AppState.Instance.UIViewMode |= viewMode;
 	}
 }

@@ -119,6 +119,7 @@ public class UIViewRecognizer : MonoBehaviour
             }
           }
         }
+        else CloseView();
       }
     }
   }
