@@ -37,6 +37,9 @@ public class LayoutTests : GameTest
         var view = View();
         var bg = Box("background");
         Assert.True(bg.min.x <= view.x && bg.max.x >= view.y && bg.min.y <= view.z && bg.max.y >= view.w);
+        Player.Tap("pack_07_Promo");
+        Player.Wait(1.5f);
+        Assert.True(Box("Btn").min.y >= view.z);
 
         Player.Key(KeyCode.Escape);
         Player.Wait(0.5f);
@@ -54,10 +57,6 @@ public class LayoutTests : GameTest
         Assert.Equal(600f / 768, AppState.Instance.UIContainer.transform.localScale.x, 3);
         Assert.Equal(GameObject.Find("strip_right").transform.position.x, Box("strip_frame").max.x, 1);
 
-        Player.Key(KeyCode.Escape);
-        Player.Tap("pack_07_Promo");
-        Player.Wait(1.5f);
-        Assert.True(Box("Btn").min.y >= View().z);
         NoErrors();
     }
 
@@ -97,6 +96,7 @@ public class LayoutTests : GameTest
         Player.Key(KeyCode.Escape);
         Player.Key(KeyCode.Escape);
         Assert.Null(GameObject.Find("exitView"));
+        Assert.Equal(4, Host.Log.FindAll(l => l.Contains("SingleClick")).Count);
         int exits = 0;
         Messenger.AddListener(UIViewRecognizerHelper.exitTriggeredMsg, () => exits++);
         Player.Tap("3");
