@@ -69,7 +69,7 @@ namespace MageTools
             return 2f * cam.orthographicSize / Screen.height;
         }
 
-        // puts a plane over the whole view of the (orthographic) camera: z units past its near plane (front), or z units short of its far plane
+        // covers the (orthographic) camera's view with the plane, z past its near plane (front) or z short of its far plane
         public static void SetObjectPlane(GameObject obj, bool front, Camera cam, float z)
         {
             Transform camTr = cam.transform;
