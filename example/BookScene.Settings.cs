@@ -1,5 +1,8 @@
 // The settings view of the book scene: three volume sliders, the music switch and the close button, over the top
-// bar (out of the bands where swipes turn packs and pages); btnSettings opens it. The music plays on "Music".
+// bar (out of the bands where swipes turn packs and pages). It is a template: btnSettings's OpenUIView copies it
+// into the UI container (laid out in the container's space), Escape or its close button destroys the copy.
+// The music plays on "Music".
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class BookScene
@@ -14,7 +17,7 @@ public static partial class BookScene
         source.volume = 0.3f;
         music.AddComponent<BckgMusicController>();
 
-        var view = Plane("settings", null, 0, 618, -20, 2048, 300, null, true);
+        var view = Plane("settings", null, 0, 618, 70, 2048, 300, null, true);
         var locker = Node("settings_locker", view.transform, 0, 0, -10);
         locker.AddComponent<BoxCollider>().size = new Vector3(2048, 300, 0);
         locker.SetActive(false);
@@ -44,6 +47,10 @@ public static partial class BookScene
         open.viewMode = MageAppUIViewMode.SettingsView;
         Language(view.transform);
         Links(view.transform);
+        GameObject.Find("UIViewRecognizer").GetComponent<UIViewRecognizer>().views.Add(new UIViewRecognizer.ViewData
+        {
+            mode = MageAppUIViewMode.SettingsView, defName = "settings", names = new List<UIViewRecognizer.NameData>(),
+        });
         view.SetActive(false);
     }
 }

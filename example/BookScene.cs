@@ -140,6 +140,7 @@ public static partial class BookScene
 
         MainScreen(containers.transform);
         Reader();
+        Layout();
         Settings(containers.transform);
         Lite();
 
@@ -162,5 +163,7 @@ public static partial class BookScene
                 orthographicSize = 680,
             },
         };
+        // the UI container under the camera, where the UI views open, adapted to the camera size
+        Node("UIContainer", camObj.transform, 0, 0, 10).AddComponent<AdaptUIContainer>();
     }
 }

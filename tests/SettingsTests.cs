@@ -78,13 +78,13 @@ public class SettingsTests : GameTest
     {
         PlayerPrefs.SetFloat("Voice", 0.25f);
         OpenSettings();
-        Assert.Equal(-150, Knob(EnumLibrary.SettingsEnum.Voice).position.x, 0);
-        Assert.Equal(-300 + 600 * 0.7f, Knob(EnumLibrary.SettingsEnum.CarSounds).position.x, 0);
-        Assert.Equal(-300 + 600 * 0.3f, Knob(EnumLibrary.SettingsEnum.Music).position.x, 0);
+        Assert.Equal(-150, Knob(EnumLibrary.SettingsEnum.Voice).localPosition.x, 0);
+        Assert.Equal(-300 + 600 * 0.7f, Knob(EnumLibrary.SettingsEnum.CarSounds).localPosition.x, 0);
+        Assert.Equal(-300 + 600 * 0.3f, Knob(EnumLibrary.SettingsEnum.Music).localPosition.x, 0);
 
         Host.Reset();
         OpenSettings(1136, 640);
-        Assert.Equal(-300 + 600 * 0.225f, Knob(EnumLibrary.SettingsEnum.Music).position.x, 0);
+        Assert.Equal(-300 + 600 * 0.225f, Knob(EnumLibrary.SettingsEnum.Music).localPosition.x, 0);
     }
 
     [Fact]

@@ -8,7 +8,6 @@ public class TouchKit : MonoBehaviour
     static TouchKit _instance;
     static List<TKAbstractGestureRecognizer> _recognizers = new List<TKAbstractGestureRecognizer>();
 
-    // also survives a reset that nulls static fields without re-running their initializers
     static List<TKAbstractGestureRecognizer> recognizers { get { return _recognizers ?? (_recognizers = new List<TKAbstractGestureRecognizer>()); } }
 
     public static TouchKit instance
