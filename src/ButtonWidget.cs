@@ -27,12 +27,10 @@ public class ButtonWidget : MonoBehaviour {
 	}
 
 	public void Touch() {
-		if (DoBreakTouch()) {
+		if (!widgetSettings.canExecute || DoBreakTouch()) {
 			return;
 		}
-		if (widgetSettings.canExecute) {
-			DoTouch();
-		}
+		DoTouch();
 	}
 
 	protected virtual void DoAwake() {}

@@ -1,6 +1,6 @@
 // Stand-in for Unity's camera and rendering objects. Nothing is drawn: Camera does the exact screen<->world
 // maths, Renderer.bounds comes from the MeshFilter's mesh and the transform, Material keeps its properties,
-// Texture2D reads its size from PNG/JPEG data.
+// Texture2D reads its size from PNG/JPEG data, Graphics.Blit draws no pixels.
 using System;
 using System.Collections.Generic;
 
@@ -207,10 +207,15 @@ namespace UnityEngine
         public bool IsCreated() { return true; }
     }
 
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+    }
+
     public sealed class Mesh : Object
     {
         Vector3[] _vertices = new Vector3[0];
-        public Vector2[] uv = new Vector2[0];
+        public Vector2[] uv = new Vector2[0], uv2 = new Vector2[0];
         public int[] triangles = new int[0];
         public Vector3[] normals = new Vector3[0];
         public Color[] colors = new Color[0];
@@ -230,7 +235,7 @@ namespace UnityEngine
         public void Clear() { _vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; _bounds = new Bounds(); }
         internal Mesh Copy()
         {
-            return new Mesh { name = name, _vertices = (Vector3[])_vertices.Clone(), uv = (Vector2[])uv.Clone(), triangles = (int[])triangles.Clone(), _bounds = _bounds };
+            return new Mesh { name = name, _vertices = (Vector3[])_vertices.Clone(), uv = (Vector2[])uv.Clone(), uv2 = (Vector2[])uv2.Clone(), triangles = (int[])triangles.Clone(), _bounds = _bounds };
         }
         internal override Object ShallowCopy() { return Copy(); }
 
