@@ -16,9 +16,9 @@ public class PuzzleTests : GameTest
     }
 
     // opens page 3 and starts its puzzle
-    static void StartPuzzle()
+    static void StartPuzzle(int width = 1024, int height = 768)
     {
-        Player.Start();
+        Player.Start(width, height);
         Player.Tap("3");
         Player.Wait(2.5f);
         Player.Tap("btnPuzzle");
@@ -100,6 +100,13 @@ public class PuzzleTests : GameTest
         Player.Wait(1f);
         Assert.Equal(new[] { true }, starts);
         NoErrors();
+
+        Host.Reset();
+        StartPuzzle(1136, 640);
+        Assert.Equal(new Vector3(150, 388, 220), GameObject.Find("Background").transform.position);
+        Assert.Equal(-680 * 16 / 9f, GameObject.Find("btnBack").transform.position.x, 2);
+        Assert.NotNull(GameObject.Find("c1_4"));
+        NoErrors();
     }
 
     [Fact]
@@ -155,7 +162,7 @@ public class PuzzleTests : GameTest
 
         Player.Tap("btnPuzzle");
         Player.Wait(5f);
-        Assert.NotNull(GameObject.Find("c1_1"));
+        Assert.Equal(500f / 1236, Page().localScale.y, 3);
         DropAt("c1_3", FinalPos("c1_3"));
         Assert.Equal(5, Host.Log.FindAll(l => l.Contains("Service/PlaceFixed")).Count);
         NoErrors();
