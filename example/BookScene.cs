@@ -141,6 +141,7 @@ public static partial class BookScene
         MainScreen(containers.transform);
         Reader();
         Settings(containers.transform);
+        CrossPromo();
 
         // the camera: 768 units half-height on 4:3, 680 on the wider screens (as PuzzleCamera lays out), top aligned
         var camObj = Node("Main Camera", null, 0, 0, -100);

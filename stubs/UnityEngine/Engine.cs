@@ -414,6 +414,7 @@ namespace UnityEngine
                 CallAll("Update");
                 RunInvokes();
                 RunCoroutines(false);
+                foreach (var b in _behaviours.ToArray()) if (b is Animator an && an._awoken && an.isActiveAndEnabled) an.Tick(dt);
                 CallAll("LateUpdate");
                 foreach (var a in PlayingAudio.ToArray()) a.Tick(dt);
                 CallAll("OnGUI");

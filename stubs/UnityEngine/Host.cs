@@ -27,6 +27,8 @@ namespace UnityEngine.StandIn
         public static string ResourcesPath { get { return Resources.Root; } set { Resources.Root = value; Resources.Reset(); } }
         public static SystemLanguage SystemLanguage { get { return Application.systemLanguage; } set { Application.systemLanguage = value; } }
         public static bool QuitRequested { get { return Application._quit; } }
+        // the proxy WWW goes through (the content server stands in for the maker's hosts); kept by Reset
+        public static string HttpProxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
 
         // the Resources path an asset was loaded from (null for objects made at run time)
         public static string AssetPath(Object asset)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Resources (files under the Resources folder next to the build: text -> TextAsset,
-// .png/.jpg -> Texture2D, .wav -> AudioClip, .prefab.json -> prefab), AsyncOperation/ResourceRequest, and
-// WWW (a real HTTP GET through HttpClient, which honours http_proxy; file:// reads the file).
+// .png/.jpg -> Texture2D, .wav -> AudioClip, .prefab.json -> prefab, .controller.json -> animator controller), AsyncOperation/ResourceRequest, and
+// WWW (a real HTTP GET through HttpClient, through Host.HttpProxy (http_proxy by default); file:// reads the file).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,6 +63,7 @@ namespace UnityEngine
             {
                 string ext = Path.GetFileName(f).Substring(stem.Length).ToLowerInvariant();
                 Type kind = ext == ".prefab.json" ? typeof(GameObject)
+                    : ext == ".controller.json" ? typeof(RuntimeAnimatorController)
                     : ext == ".png" || ext == ".jpg" ? typeof(Texture2D)
                     : ext == ".wav" ? typeof(AudioClip)
                     : Array.IndexOf(TextExt, ext) >= 0 ? typeof(TextAsset) : null;
@@ -84,6 +85,7 @@ namespace UnityEngine
             byte[] data = File.ReadAllBytes(file);
             if (kind == typeof(GameObject)) return Prefab.Load(TextAsset.DecodeText(data), name);
             if (kind == typeof(AudioClip)) return AudioClip.FromWav(name, data);
+            if (kind == typeof(RuntimeAnimatorController)) return RuntimeAnimatorController.Load(TextAsset.DecodeText(data), name);
             if (kind == typeof(Texture2D))
             {
                 var t = new Texture2D(2, 2) { name = name };
@@ -107,20 +109,32 @@ namespace UnityEngine
 
     public class WWW : IDisposable
     {
-        static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        static readonly Dictionary<string, HttpClient> _clients = new Dictionary<string, HttpClient>();
         readonly Task _task;
         byte[] _bytes;
         string _error;
+        bool _reported;
         public string url { get; private set; }
         public ThreadPriority threadPriority { get; set; }
 
         public WWW(string url)
         {
             this.url = url;
-            _task = Task.Run(() => Fetch(url));
+            HttpClient client = Client();
+            _task = Task.Run(() => Fetch(client, url));
         }
 
-        async Task Fetch(string u)
+        // one client per proxy (Host.HttpProxy, by default the http_proxy variable)
+        static HttpClient Client()
+        {
+            string proxy = StandIn.Host.HttpProxy ?? "";
+            HttpClient c;
+            if (!_clients.TryGetValue(proxy, out c))
+                _clients[proxy] = c = new HttpClient(proxy == "" ? new HttpClientHandler() : new HttpClientHandler { Proxy = new System.Net.WebProxy(proxy), UseProxy = true }) { Timeout = TimeSpan.FromSeconds(30) };
+            return c;
+        }
+
+        async Task Fetch(HttpClient client, string u)
         {
             try
             {
@@ -129,7 +143,7 @@ namespace UnityEngine
                     _bytes = File.ReadAllBytes(new Uri(u).LocalPath);
                     return;
                 }
-                using (var resp = await _client.GetAsync(u))
+                using (var resp = await client.GetAsync(u))
                 {
                     byte[] body = await resp.Content.ReadAsByteArrayAsync();
                     if (!resp.IsSuccessStatusCode) _error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
@@ -139,7 +153,20 @@ namespace UnityEngine
             catch (Exception e) { _error = (e.InnerException ?? e).Message; }
         }
 
-        public bool isDone { get { return _task.IsCompleted; } }
+        // the outcome is printed once, on the main thread, when the request is first seen done
+        public bool isDone
+        {
+            get
+            {
+                if (!_task.IsCompleted) return false;
+                if (!_reported && !url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                {
+                    _reported = true;
+                    Debug.Log("[WWW] " + url + ": " + (_error ?? _bytes.Length + " bytes"));
+                }
+                return true;
+            }
+        }
         public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? _error : null; } }
         public byte[] bytes { get { return isDone && _bytes != null ? _bytes : new byte[0]; } }

@@ -65,9 +65,9 @@ public class RZ_RateLoader : DLCLoader
 			if(adsConfigData.loopCount == 0)
 				PlayerPrefs.SetInt("loopCount", 5);
 			if(adsConfigData.onlyTimeMode)
-				PlayerPrefs.SetInt("onlyTimeMode", 0);
-			if(!adsConfigData.onlyTimeMode)
 				PlayerPrefs.SetInt("onlyTimeMode", 1);
+			if(!adsConfigData.onlyTimeMode)
+				PlayerPrefs.SetInt("onlyTimeMode", 0);
 			
 			PlayerPrefs.Save();
 		}

@@ -69,6 +69,68 @@ public abstract class DLCLoader : MonoBehaviour
     }
   }
 
+  private IEnumerator Start()
+  {
+    var dlcParams = GetComponent<DLCParams>();
+    if (dlcParams != null)
+    {
+      _loaderParams = dlcParams.loaderParams;
+      _maxRetryLoadCount = dlcParams.maxRetryLoadCount;
+      _waitAfterWWWerror = dlcParams.waitAfterWWWerror;
+      _waitBeforeComplete = dlcParams.waitBeforeComplete;
+      _waitAfterComplete = dlcParams.waitAfterComplete;
+      _waitBetweenRequest = dlcParams.waitBetweenRequest;
+    }
+    if (_loaderParams == null)
+    {
+      _loaderParams = new Dictionary<string, string>();
+    }
+
+    DoBeforeLoadingPackage();
+    while (true)
+    {
+      foreach (var item in new List<KeyValuePair<string, string>>(_loaderParams))
+      {
+        if (_isBreakPackRequest)
+        {
+          break;
+        }
+        bool isRetryLoad = _isRetryLoad;
+        yield return StartCoroutine(MakeRequest(item.Key, item.Value));
+        if (_isRetryLoad && !isRetryLoad)
+        {
+          Debug.Log(GetType().Name + ": " + item.Value + " failed");
+        }
+      }
+
+      if (!_isRetryLoad || _retryLoadCount >= _maxRetryLoadCount)
+      {
+        break;
+      }
+      _retryLoadCount++;
+      Debug.Log(GetType().Name + ": retry " + _retryLoadCount + " of " + _maxRetryLoadCount + " in " + _waitAfterWWWerror + " s");
+      yield return new WaitForSeconds(_waitAfterWWWerror);
+      DoBeforeRetryLoadingPackage();
+      _isRetryLoad = false;
+      _isBreakPackRequest = false;
+    }
+    if (_isRetryLoad)
+    {
+      Debug.LogWarning(GetType().Name + ": gave up after " + _retryLoadCount + " retries");
+    }
+
+    if (_waitBeforeComplete > 0)
+    {
+      yield return new WaitForSeconds(_waitBeforeComplete);
+    }
+    DoAfterLoadingPackage();
+    if (_waitAfterComplete > 0)
+    {
+      yield return new WaitForSeconds(_waitAfterComplete);
+    }
+    Destroy(gameObject);
+  }
+
   private IEnumerator MakeRequest(string key, string uri)
   {
     var www = new WWW(uri);
