@@ -38,7 +38,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { _bools[name] = value; }
         public bool GetBool(string name) { bool v; return _bools.TryGetValue(name, out v) ? v : _triggers.Contains(name); }
         public void SetTrigger(string name) { _triggers.Add(name); }
-        public void ResetTrigger(string name) { _triggers.Remove(name); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

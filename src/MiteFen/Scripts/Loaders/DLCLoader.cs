@@ -72,24 +72,17 @@ public abstract class DLCLoader : MonoBehaviour
   private IEnumerator Start()
   {
     var dlcParams = GetComponent<DLCParams>();
-    if (dlcParams != null)
-    {
-      _loaderParams = dlcParams.loaderParams;
-      _maxRetryLoadCount = dlcParams.maxRetryLoadCount;
-      _waitAfterWWWerror = dlcParams.waitAfterWWWerror;
-      _waitBeforeComplete = dlcParams.waitBeforeComplete;
-      _waitAfterComplete = dlcParams.waitAfterComplete;
-      _waitBetweenRequest = dlcParams.waitBetweenRequest;
-    }
-    if (_loaderParams == null)
-    {
-      _loaderParams = new Dictionary<string, string>();
-    }
+    _loaderParams = dlcParams.loaderParams;
+    _maxRetryLoadCount = dlcParams.maxRetryLoadCount;
+    _waitAfterWWWerror = dlcParams.waitAfterWWWerror;
+    _waitBeforeComplete = dlcParams.waitBeforeComplete;
+    _waitAfterComplete = dlcParams.waitAfterComplete;
+    _waitBetweenRequest = dlcParams.waitBetweenRequest;
 
     DoBeforeLoadingPackage();
     while (true)
     {
-      foreach (var item in new List<KeyValuePair<string, string>>(_loaderParams))
+      foreach (var item in _loaderParams)
       {
         if (_isBreakPackRequest)
         {
