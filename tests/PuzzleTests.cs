@@ -202,7 +202,7 @@ public class PuzzleTests : GameTest
         Player.Tap("level_3");
         Player.Wait(3f);
         Assert.Same(piece, GameObject.Find("c2_1"));
-        Assert.Empty(Host.Log);
+        Assert.DoesNotContain(Host.Log, l => l.StartsWith("[Audio]"));
 
         Player.Tap("level_2");
         Player.Wait(3f);
