@@ -1,7 +1,6 @@
 // Each test starts from a reset engine, a fresh persistent data folder and an English system.
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -33,13 +32,14 @@ public abstract class GameTest : IDisposable
 
     protected static bool Logged(string text) { return Host.Log.Exists(l => l.Contains(text)); }
 
-    protected static T Field<T>(object o, string name)
+    // the parental gate's picture quiz: the answer slot that shows (or does not show) the asked picture
+    protected static GameObject Answer(bool right)
     {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(o);
-        }
-        throw new ArgumentException(name);
+        string answer = null;
+        foreach (Transform q in GameObject.Find("question").transform)
+            if (q.GetComponent<Renderer>().enabled) answer = q.name.Substring(q.name.Length - 1);
+        foreach (Transform slot in GameObject.Find("answers").transform)
+            if ((slot.GetChild(0).name == answer) == right) return slot.gameObject;
+        return null;
     }
 }

@@ -67,16 +67,6 @@ public class ParentalGateTests : GameTest
         NoErrors();
     }
 
-    static GameObject Answer(bool right)
-    {
-        string answer = null;
-        foreach (Transform q in GameObject.Find("question").transform)
-            if (q.GetComponent<Renderer>().enabled) answer = q.name.Substring(q.name.Length - 1);
-        foreach (Transform slot in GameObject.Find("answers").transform)
-            if ((slot.GetChild(0).name == answer) == right) return slot.gameObject;
-        return null;
-    }
-
     [Fact]
     public void ThePictureQuizGatePassesTheRightPictureAndRejectsAWrongOne()
     {
