@@ -137,6 +137,8 @@ public static partial class BookScene
         var game = gameObj.AddComponent<GameController>();
         game.lockerObj = locker;
         game.containersObj = containers;
+        // hands the screen's sleep back to the system after GameController keeps it on
+        Node("ScreenDimmer", null).AddComponent<ScreenDimmer>();
 
         MainScreen(containers.transform);
         Reader();

@@ -233,7 +233,7 @@ public class CrossPromoTests : GameTest
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void TheAdFrequencyConfigLandsInThePrefsAndABrokenOneLeavesThem(bool broken)
+    public void TheAdFrequencyConfigLandsInThePrefsAndABrokenOneGivesTheDefaults(bool broken)
     {
         if (broken) Serve(Ads, "<html>");
         else Serve();
@@ -241,9 +241,9 @@ public class CrossPromoTests : GameTest
         PlayerPrefs.SetInt("timeBetweenAds", 9);
         PlayerPrefs.SetInt("onlyTimeMode", 0);
         Player.Start();
-        Until(() => Logged(broken ? "RZ_RateLoader: retry 1 of 5" : "Parse ok"));
-        Assert.Equal(broken, Logged("Parser error"));
-        Assert.Equal(broken ? new[] { 7, 9, 0 } : new[] { 3, 2, 1 },
+        Until(() => Logged("Parse ok"));
+        Assert.False(Logged("Parser error"));
+        Assert.Equal(broken ? new[] { 5, 0, 0 } : new[] { 3, 2, 1 },
             new[] { PlayerPrefs.GetInt("loopCount"), PlayerPrefs.GetInt("timeBetweenAds"), PlayerPrefs.GetInt("onlyTimeMode") });
         NoErrors();
     }

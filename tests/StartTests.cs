@@ -70,15 +70,17 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void ScreenDimmingGoesBackToTheSystemSettingAfterTheDelay()
+    public void AScreenChangeKeepsTheScreenOnThenHandsItsSleepBackToTheSystem()
     {
-        new GameObject("dimmer").AddComponent<ScreenDimmer>();
-        ScreenDimmer.EnableDimmingAfter(2f);
-        Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
-        Host.RunFor(1.9f);
+        Player.Start();
+        Host.Log.Clear();
+        Player.Tap("3");
+        Assert.Equal(new[] { "[Screen] sleepTimeout SystemSetting", "[Screen] sleepTimeout NeverSleep" }, Host.Log.FindAll(l => l.StartsWith("[Screen]")));
+        Host.RunFor(11.9f);
         Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
         Host.RunFor(0.2f);
         Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+        NoErrors();
     }
 
     [MonoBehaviourSingleton(auto_create: true, dont_destroy_on_load: true)]

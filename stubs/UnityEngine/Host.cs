@@ -76,7 +76,7 @@ namespace UnityEngine.StandIn
             Engine.Reset();
             Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Resources.Reset(); Shader.ResetAll(); Texture2D.ResetAll();
             Application._quit = false; Application.loadedLevel = 0; Application.targetFrameRate = -1;
-            Screen.sleepTimeout = SleepTimeout.SystemSetting;
+            Screen._sleepTimeout = SleepTimeout.SystemSetting;
             AudioListener.volume = 1f;
             Random.seed = 0;
             Log.Clear();

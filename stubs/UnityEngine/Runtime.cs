@@ -3,6 +3,7 @@
 // file in persistentDataPath), SystemInfo and GUI.Button.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -34,7 +35,18 @@ namespace UnityEngine
         public static int width { get { return _width; } }
         public static int height { get { return _height; } }
         public static float dpi = 160f;
-        public static int sleepTimeout = SleepTimeout.SystemSetting;
+        internal static int _sleepTimeout = SleepTimeout.SystemSetting;
+        // a change prints one line, as the device would switch its screen timeout
+        public static int sleepTimeout
+        {
+            get { return _sleepTimeout; }
+            set
+            {
+                if (value == _sleepTimeout) return;
+                _sleepTimeout = value;
+                Debug.Log("[Screen] sleepTimeout " + (value == SleepTimeout.NeverSleep ? "NeverSleep" : value == SleepTimeout.SystemSetting ? "SystemSetting" : value.ToString()));
+            }
+        }
         public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
         public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
         public static bool fullScreen = true;
@@ -58,7 +70,14 @@ namespace UnityEngine
         public static bool isMobilePlatform { get { return true; } }
         public static int targetFrameRate = -1;
         public static bool runInBackground;
-        public static SystemLanguage systemLanguage = SystemLanguage.English;
+        public static SystemLanguage systemLanguage = LanguageOf(CultureInfo.CurrentUICulture);
+        // the machine's UI culture (LANG), by its language's English name
+        static SystemLanguage LanguageOf(CultureInfo culture)
+        {
+            while (culture.Parent.Name != "") culture = culture.Parent;
+            SystemLanguage language;
+            return Enum.TryParse(culture.EnglishName, out language) ? language : SystemLanguage.Unknown;
+        }
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int loadedLevel { get; internal set; }
         public static string version = "1.0";

@@ -18,7 +18,6 @@ public class RZ_JSONParser
 		try
 		{
 			var json = new JSONObject(jsonString, -2, false, false);
-			if (json.IsNull) throw new FormatException(jsonString);
 			if (json.HasField("loopCount"))
 				data.loopCount = (int)json["loopCount"].i;
 			if (json.HasField("timeBetweenAds"))

@@ -14,7 +14,7 @@ public class ScreenDimmer : MonoBehaviour
     {
       Screen.sleepTimeout = SleepTimeout.SystemSetting;
     }
-    f = delay;
+    f = delay - Screen.sleepTimeout;
     Screen.sleepTimeout = SleepTimeout.NeverSleep;
     _switchingTime = Time.time + f;
     _waitForSwitching = true;
