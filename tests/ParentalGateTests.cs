@@ -71,7 +71,6 @@ public class ParentalGateTests : GameTest
     public void ThePictureQuizGatePassesTheRightPictureAndRejectsAWrongOne()
     {
         OpenSettings(SystemLanguage.French);
-        AppState.Instance.CurrentLang = MageAppUILang.fr;
         var heard = Gate();
         Player.Tap("btn_site");
         Assert.NotNull(GameObject.Find("ParentalGateUIView_uni(Clone)"));

@@ -44,6 +44,11 @@ public class StartTests : GameTest
 
         Host.Reset();
         Host.SystemLanguage = SystemLanguage.French;
+        Assert.Equal(MageAppUILang.fr, AppState.Instance.CurrentLang);
+
+        Host.Reset();
+        Host.SystemLanguage = SystemLanguage.French;
+        AppSettings.Instance.UI.SupportedLang[MageAppUILang.fr] = false;
         Assert.Equal(MageAppUILang.en, AppState.Instance.CurrentLang);
 
         var heard = new List<MageAppUILang>();

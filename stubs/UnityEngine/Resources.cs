@@ -1,5 +1,6 @@
 // Stand-in for Unity's Resources (files under the Resources folder next to the build: text -> TextAsset,
-// .png/.jpg -> Texture2D, .wav -> AudioClip, .prefab.json -> prefab, .controller.json -> animator controller), AsyncOperation/ResourceRequest, and
+// .png/.jpg -> Texture2D, .wav -> AudioClip, .prefab.json -> prefab, .controller.json -> animator controller,
+// .asset.json -> the ScriptableObject asked for), AsyncOperation/ResourceRequest, and
 // WWW (a real HTTP GET through HttpClient, through Host.HttpProxy (http_proxy by default); file:// reads the file).
 using System;
 using System.Collections.Generic;
@@ -63,6 +64,7 @@ namespace UnityEngine
             {
                 string ext = Path.GetFileName(f).Substring(stem.Length).ToLowerInvariant();
                 Type kind = ext == ".prefab.json" ? typeof(GameObject)
+                    : ext == ".asset.json" && typeof(ScriptableObject).IsAssignableFrom(type) ? type
                     : ext == ".controller.json" ? typeof(RuntimeAnimatorController)
                     : ext == ".png" || ext == ".jpg" ? typeof(Texture2D)
                     : ext == ".wav" ? typeof(AudioClip)
@@ -84,6 +86,7 @@ namespace UnityEngine
         {
             byte[] data = File.ReadAllBytes(file);
             if (kind == typeof(GameObject)) return Prefab.Load(TextAsset.DecodeText(data), name);
+            if (typeof(ScriptableObject).IsAssignableFrom(kind)) return Prefab.LoadAsset(TextAsset.DecodeText(data), kind, name);
             if (kind == typeof(AudioClip)) return AudioClip.FromWav(name, data);
             if (kind == typeof(RuntimeAnimatorController)) return RuntimeAnimatorController.Load(TextAsset.DecodeText(data), name);
             if (kind == typeof(Texture2D))
