@@ -22,8 +22,8 @@ namespace EngineObjects
 			ToAssets
 		};
 		
-		static private Vector3 Min=new Vector2(Mathf.Infinity,Mathf.Infinity);
-		static private Vector3 Max=new Vector2(Mathf.NegativeInfinity,Mathf.NegativeInfinity);
+		static private Vector3 Min=new Vector3(Mathf.Infinity,Mathf.Infinity,Mathf.Infinity);
+		static private Vector3 Max=new Vector3(Mathf.NegativeInfinity,Mathf.NegativeInfinity,Mathf.NegativeInfinity);
 		
 		public static Bounds CalculatedBounds=new Bounds();
 		
@@ -168,8 +168,13 @@ namespace EngineObjects
 			return child;
 		}
 		
-		public static void CalculateBounds(Transform Parent)
+		public static void CalculateBounds(Transform Parent, bool bNewBounds=true)
 		{
+			if (bNewBounds)
+			{
+				Min=new Vector3(Mathf.Infinity,Mathf.Infinity,Mathf.Infinity);
+				Max=new Vector3(Mathf.NegativeInfinity,Mathf.NegativeInfinity,Mathf.NegativeInfinity);
+			}
 			MeshFilter childmeshfilter=Parent.gameObject.GetComponent<MeshFilter>();
 			if (childmeshfilter!=null && childmeshfilter.mesh!=null)
 			{
@@ -180,7 +185,7 @@ namespace EngineObjects
 			}
 			foreach (Transform ChildCandidate in Parent)
 			{
-				CalculateBounds(ChildCandidate);
+				CalculateBounds(ChildCandidate, false);
 			}
 		
 		}

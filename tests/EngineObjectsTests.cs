@@ -32,6 +32,17 @@ public class EngineObjectsTests : GameTest
         Player.Wait(0.3f);
         Assert.Equal(new Vector3(100, 50, 0), box.transform.position);
         Assert.Empty(MovingObj.MovObjects);
+
+        MovingObj.CreateMovingObject(box, Vector3.zero);
+        Player.Wait(1.1f);
+        Assert.Equal(Vector3.zero, box.transform.position);
+        Assert.Empty(MovingObj.MovObjects);
+
+        // faded out and deleted on its way
+        MovingObj.CreateMovingObject(box, new Vector3(100, 50, 0), false, true, 0.5f);
+        AlphaObj.CreateAlphaObj(box, 0, true, 0.25f);
+        Player.Wait(0.6f);
+        Assert.Empty(MovingObj.MovObjects);
         NoErrors();
     }
 
@@ -59,6 +70,11 @@ public class EngineObjectsTests : GameTest
         Player.Wait(0.3f);
         Assert.Equal(90, box.transform.eulerAngles.z, 3);
         Assert.Empty(RotatingObj.RotatingObjects);
+
+        new RotatingObj(box, Vector3.zero);
+        Player.Wait(1.1f);
+        Assert.Equal(0, box.transform.eulerAngles.z, 3);
+        Assert.Empty(RotatingObj.RotatingObjects);
         NoErrors();
     }
 
@@ -79,6 +95,14 @@ public class EngineObjectsTests : GameTest
         var other = Box("other");
         AlphaObj.SetAlpha(other, 0.3f);
         Assert.Equal(0.3f, Alpha(other));
+
+        // a faded object destroyed on the way stops no other fade
+        var gone = Box("gone");
+        AlphaObj.CreateAlphaObj(other, 1, false, 0.5f);
+        AlphaObj.CreateAlphaObj(gone, 0, false, 0.5f);
+        Object.Destroy(gone);
+        Player.Wait(0.6f);
+        Assert.Equal(1, Alpha(other));
         NoErrors();
     }
 
@@ -127,11 +151,13 @@ public class EngineObjectsTests : GameTest
         ButtonsImportExport.SetSceneSettings("0:Garage\n" +
             "camera:0,0,0,1,0,0,-100,500,1,900,2\n" +
             "name%shed;pos%10,20,5;scale%2,2,1\n" +
+            "name%sign;pos%0,0,5;scale%1,1,1;texture%sign.png\n" +
             "name%door;pos%30,40,5;scale%1,1,1;texture%;parent%shed;btn%RectBtn,Special,TactButton\n");
         var shed = GameObject.Find("shed").transform;
         var door = GameObject.Find("door").transform;
         Assert.Same(GameObject.Find("MainSceneObject").transform, shed.parent);
         Assert.Same(shed, door.parent);
+        Assert.Same(shed.parent, GameObject.Find("sign").transform.parent);
         Assert.Equal(new Vector3(30, 40, 5), door.position);
         Assert.Equal(new Vector3(2, 2, 1), shed.localScale);
         Assert.Equal(500, Camera.main.orthographicSize);
@@ -149,6 +175,9 @@ public class EngineObjectsTests : GameTest
     public void AnInfoObjectShowsAPopupOverTheLockedSceneUntilItIsClosed()
     {
         Engine();
+        // with no button yet
+        InfoObj.CreateInfoObject("Stars/Prefabs/Small", 0.5f, new Color(0, 0, 0, 0.5f));
+        InfoObj.CloseLastInfoObject();
         var sign = BookScene.Plane("sign", null, 600, -540, 0, 100, 100, "PuzzleData/Textures/Buttons/btnBack");
         sign.AddComponent<ButtonCreator>();
         Host.Step();
@@ -171,6 +200,10 @@ public class EngineObjectsTests : GameTest
         Assert.True(Logged("Unlocking group Common: Group is locked = False"));
         Player.Tap("sign");
         Assert.Single(clicked);
+
+        // a smaller popup is scaled by its own size
+        InfoObj.CreateInfoObject("Stars/Prefabs/Small", 0.5f, new Color(0, 0, 0, 0.5f));
+        Assert.Equal(768f / 100 * 0.5f, GameObject.Find("Small(Clone)").transform.localScale.x, 3);
         NoErrors();
     }
 
@@ -231,6 +264,20 @@ public class EngineObjectsTests : GameTest
     }
 
     [Fact]
+    public void AButtonMadeByItsNameIsMadeOnceAndWorksAsARadioButton()
+    {
+        Engine();
+        var first = ButtonObj.CreateButtonObj("knob", "PuzzleData/Textures/Buttons/btnBack", false, false, 0, ButtonAreaType.RectBtn, ButtonGroupType.Common, ButtonType.RadioButton);
+        var again = ButtonObj.CreateButtonObj("knob", "PuzzleData/Textures/Buttons/btnBack", false, false, 0, ButtonAreaType.RectBtn, ButtonGroupType.Common, ButtonType.RadioButton);
+        Assert.Same(first.gObj, again.gObj);
+
+        first.gObj.transform.position = new Vector3(0, -540, 0);
+        Player.Tap("knob");
+        Assert.True(first.bLocked);
+        NoErrors();
+    }
+
+    [Fact]
     public void TheZStackPutsTheLastObjectOnTopAndClosesUpWhenOneLeaves()
     {
         zStackManager.Set_zStack(2, 10, 100);
@@ -253,6 +300,12 @@ public class EngineObjectsTests : GameTest
         Assert.Equal(89, c.gObj.transform.position.z);
         zStackManager.RemoveFrom_zStack(a);
         Assert.Equal(0, c.zStackIdx);
+
+        zStackManager.PutTo_zStack(c);
+        Assert.Equal(89, c.gObj.transform.position.z);
+        zStackManager.RemoveFrom_zStack(c);
+        zStackManager.PutTo_zStack(a);
+        Assert.Equal(89, a.gObj.transform.position.z);
         NoErrors();
     }
 }

@@ -184,7 +184,8 @@ namespace EngineObjects
 					aObj.timer=1.0f;
 					bNullObjMet=true;
 					aObj.bBadObject=true;
-					return;
+					AlphaObjects.RemoveAt(i);
+					continue;
 				}
 				
 				

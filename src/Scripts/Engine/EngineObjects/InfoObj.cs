@@ -65,7 +65,7 @@ public class InfoObj
         EngineUtils.CalculateBounds(go.transform);
         float z = GetZ();
 
-        ScreenTex = Resources.Load("Textures\\white_fon", typeof(Texture2D)) as Texture;
+        ScreenTex = Resources.Load("Textures/white_fon", typeof(Texture2D)) as Texture;
         LastInfoObj.Background = AlphaObj.CreateFadingScreen(col, ScreenTex, Camera.main.gameObject, true, 0.0f, false, z + zStackManager.Heap_zStep);
 
         z = GetZ();
@@ -125,6 +125,9 @@ public class InfoObj
     private void LockExistingGroups()
     {
         Messenger.AddListener<ButtonGroupType>("GroupTypeCreated", AddCreatedGroupToList);
+
+        if (ButtonsGroup.GroupsList == null)
+            return;
 
     	foreach ( KeyValuePair < ButtonGroupType, ButtonsGroup> g in ButtonsGroup.GroupsList)
         {

@@ -122,7 +122,8 @@ public class MovingObj
 				MovObjects.RemoveAt(t);
 
 
-				GeneralGameObject GO = GeneralGameObject.GeneralObjectsList[mObj.gObj];
+				GeneralGameObject GO = null;
+				GeneralGameObject.GeneralObjectsList.TryGetValue(mObj.gObj, out GO);
 				zStackManager.RemoveFrom_zStack(GO);
 				
 				
@@ -202,8 +203,8 @@ public class MovingObj
 				if (mObj.bDeleteWhenFinish)
 				{
                     GeneralGameObject.CheckAndDelete(mObj.gObj);
-					Stop(mObj);
 				}
+				Stop(mObj);
 				
 
 			}

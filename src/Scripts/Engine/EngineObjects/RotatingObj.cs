@@ -122,12 +122,12 @@ public class RotatingObj
 					if (rObj.bDeleteWhenFinish)
 					{
                         GeneralGameObject.CheckAndDelete(rObj.gObj);
-
-                        int t = RotatingObjects.IndexOf(rObj);
-                        RotatingObjects.RemoveAt(t);
-
-						rObj = null;
 					}
+
+                    int t = RotatingObjects.IndexOf(rObj);
+                    RotatingObjects.RemoveAt(t);
+
+					rObj = null;
 				}
 				
 			}

@@ -28,6 +28,7 @@ public static class zStackManager
     // the object goes to the top of the stack; the lowest one leaves a full stack
     public static void PutTo_zStack(GeneralGameObject GO)
     {
+        RemoveFrom_zStack(GO);
         if (StackLength > 0 && zStack.Count >= StackLength)
         {
             RemoveFrom_zStack(zStack[0]);

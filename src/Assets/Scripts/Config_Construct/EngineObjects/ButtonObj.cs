@@ -164,6 +164,7 @@ namespace EngineObjects
 			else
 			{
 				gO = CreateObjectFromTexture(ObjectName, PathToObjTexture);
+				CreatedObjects.Add(ObjectName, gO);
 			}
 
 			if (ButtonsList == null)
@@ -173,13 +174,12 @@ namespace EngineObjects
 
 			ButtonObjParams btnPrms = null;
 
-			btnPrms = new ButtonObjParams(
+			btnPrms = CreateButtonObj(
 				gO,
 				BtnArea,
 				ButtonGroup,
 				BtnType);
 
-			ButtonsList.Add(btnPrms.gObj, btnPrms);
 			return btnPrms;
 		}
 
@@ -200,6 +200,11 @@ namespace EngineObjects
 			if (ButtonsList == null)
 			{
 				ButtonsList = new Dictionary<GameObject, ButtonObjParams>();
+			}
+
+			if (ButtonsList.ContainsKey(gObj))
+			{
+				return ButtonsList[gObj];
 			}
 
 			ButtonObjParams btnPrms = new ButtonObjParams(

@@ -128,6 +128,11 @@ namespace EngineObjects
         {
 			bAllLocked = false;
 
+            if (GroupsList == null)
+            {
+                return;
+            }
+
             foreach (KeyValuePair<ButtonGroupType, ButtonsGroup> Pair in GroupsList)
             {
                 UnlockAll(Pair.Key);

@@ -244,10 +244,13 @@ namespace EngineObjects
 				string path = AbsPathToTexture + System.IO.Path.GetFileNameWithoutExtension(PathToTexture);
 
 				gO.GetComponent<Renderer>().sharedMaterial.mainTexture = (Texture2D)Resources.Load(path, typeof(Texture2D));
-				// add mesh
-				gO.AddComponent<MeshFilter>();
-				MeshFilter MFilter = gO.GetComponent<MeshFilter>();
-                MFilter.sharedMesh = EngineUtils.CreateRectMesh(gO.GetComponent<Renderer>().sharedMaterial.mainTexture.width, gO.GetComponent<Renderer>().sharedMaterial.mainTexture.height);
+				if (gO.GetComponent<Renderer>().sharedMaterial.mainTexture != null)
+				{
+					// add mesh
+					gO.AddComponent<MeshFilter>();
+					MeshFilter MFilter = gO.GetComponent<MeshFilter>();
+					MFilter.sharedMesh = EngineUtils.CreateRectMesh(gO.GetComponent<Renderer>().sharedMaterial.mainTexture.width, gO.GetComponent<Renderer>().sharedMaterial.mainTexture.height);
+				}
 
             }
 
