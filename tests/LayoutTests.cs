@@ -21,6 +21,17 @@ public class LayoutTests : GameTest
 
     static UIViewRecognizer Recognizer() { return Object.FindObjectOfType<UIViewRecognizer>(); }
 
+    // a 16:9 screen, its main camera 680 units half-height, centred at y 88
+    static void AnchorScreen()
+    {
+        Host.SetScreen(1136, 640);
+        var camObj = BookScene.Node("Main Camera", null, 0, 88, -100);
+        camObj.tag = "MainCamera";
+        var cam = camObj.AddComponent<Camera>();
+        cam.orthographic = true;
+        cam.orthographicSize = 680;
+    }
+
     [Theory]
     [InlineData(1024, 768, 0.889f, 1f)]
     [InlineData(960, 640, 1f, 680f / 768)]
@@ -57,6 +68,24 @@ public class LayoutTests : GameTest
         Assert.Equal(600f / 768, AppState.Instance.UIContainer.transform.localScale.x, 3);
         Assert.Equal(GameObject.Find("strip_right").transform.position.x, Box("strip_frame").max.x, 1);
 
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheUIScalerThatAlsoPlacesItsRootKeepsItsXAndZ()
+    {
+        Player.Start(1024, 768);
+        var ui = GameObject.Find("UICamera");
+        var panel = BookScene.Node("panel", ui.transform, 50, -700, 100);
+        panel.SetActive(false);
+        var scaler = panel.AddComponent<UIViewScaler>();
+        scaler.workCamera = ui.GetComponent<Camera>();
+        scaler.contentSize = new Vector2(2304, 150);
+        scaler.aspectScaleCorrect = scaler.aspectPosCorrect = new[] { MageAppAspectRatio.Aspect4by3 };
+        panel.SetActive(true);
+        Assert.Equal(0.889f, panel.transform.localScale.x, 3);
+        Assert.Equal(50, panel.transform.localPosition.x);
+        Assert.Equal(100, panel.transform.localPosition.z);
         NoErrors();
     }
 
@@ -291,12 +320,7 @@ public class LayoutTests : GameTest
     [InlineData(AnchorWidget.AnchorType.None, 10, 0)]
     public void AnchorsPinToTheScreenOrBesideAWidgetWithTheAspectsOffsetAndScale(AnchorWidget.AnchorType type, float x, float y)
     {
-        Host.SetScreen(1136, 640);
-        var camObj = BookScene.Node("Main Camera", null, 0, 88, -100);
-        camObj.tag = "MainCamera";
-        var cam = camObj.AddComponent<Camera>();
-        cam.orthographic = true;
-        cam.orthographicSize = 680;
+        AnchorScreen();
         var right = BookScene.Plane("right", null, 0, 0, 0, 200, 100).AddComponent<AnchorWidget>();
         right.anchor = AnchorWidget.AnchorType.RightMidle;
         var w = BookScene.Plane("w", null, 0, 0, 0, 200, 100).AddComponent<AnchorWidget>();
@@ -310,6 +334,39 @@ public class LayoutTests : GameTest
         Assert.Equal(y, w.transform.position.y, 1);
         Assert.Equal(new Vector3(2, 2, 1), w.transform.localScale);
         Assert.Equal(new Vector3(1107, 88, 0), right.transform.position);
+    }
+
+    [Fact]
+    public void AWidgetThatItsNeighbourResizedFirstIsNotResizedAgain()
+    {
+        AnchorScreen();
+        var right = BookScene.Plane("right", null, 0, 0, 0, 200, 100).AddComponent<AnchorWidget>();
+        right.anchor = AnchorWidget.AnchorType.RightMidle;
+        right.waitFrameToResize = 2;
+        right.offset = new Dictionary<MageAppAspectRatio, Vector3> { { MageAppAspectRatio.Aspect16by9, new Vector3(10, 0, 0) } };
+        right.applyScaleCoef = true;
+        right.scaleCoef = new Dictionary<MageAppAspectRatio, Vector3> { { MageAppAspectRatio.Aspect16by9, new Vector3(2, 2, 1) } };
+        var w = BookScene.Plane("w", null, 0, 0, 0, 200, 100).AddComponent<AnchorWidget>();
+        w.anchor = AnchorWidget.AnchorType.RelativeLeft;
+        w.relativeWidget = right.gameObject;
+        Host.Step(4);
+        Assert.Equal(new Vector3(1117, 88, 0), right.transform.position);
+        Assert.Equal(new Vector3(2, 2, 1), right.transform.localScale);
+        NoErrors();
+    }
+
+    [Fact]
+    public void FloatingObjectsPlacedWithoutAnimationReportReadyOnce()
+    {
+        Player.Start();
+        int ready = 0;
+        Messenger.AddListener("EverythingIsReadyToPlay", () => ready++);
+        BookScene.Plane("floating1", null, 0, 0, 0, 100, 100).AddComponent<AttachToScreenSide>();
+        BookScene.Plane("floating2", null, 0, 0, 0, 100, 100).AddComponent<AttachToScreenSide>();
+        Messenger.Broadcast("PlaceFloatingObjects");
+        Host.Step(2);
+        Assert.Equal(1, ready);
+        NoErrors();
     }
 
     [Fact]

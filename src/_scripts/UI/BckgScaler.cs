@@ -41,11 +41,11 @@ public class BckgScaler : MonoBehaviour
 
             if (scaleFactor.x > scaleFactor.y && scaleFactor.x > 1f)
             {
-                transform.localScale = new Vector3(scaleFactor.x, scaleFactor.x, transform.localScale.z);
+                transform.localScale = new Vector3(transform.localScale.x * scaleFactor.x, transform.localScale.y * scaleFactor.x, transform.localScale.z);
             }
             else if (scaleFactor.y > scaleFactor.x && scaleFactor.y > 1f)
             {
-                transform.localScale = new Vector3(scaleFactor.y, scaleFactor.y, transform.localScale.z);
+                transform.localScale = new Vector3(transform.localScale.x * scaleFactor.y, transform.localScale.y * scaleFactor.y, transform.localScale.z);
             }
         }
 

@@ -71,6 +71,14 @@ public class CyreDorCamera
 		
 		isConfigured = true;
 		
+		_cachedOrthoSize = _camComponent.orthographicSize;
+		
+		_cachedOrthoSizeIsAssigned = true;
+		
+		_verticalShift = cachedTransform.position.y;
+		
+		_verticalShiftIsAssigned = true;
+		
 		Object.Destroy(helpContainer);
 		
 		helpContainer = null;
@@ -182,6 +190,9 @@ public class CyreDorCamera
 	
 	public void Refresh()
 	{
+		if (_camComponent == null)
+			return;
+		
 		isConfigured = false;
 		
 		_cachedOrthoSizeIsAssigned = false;

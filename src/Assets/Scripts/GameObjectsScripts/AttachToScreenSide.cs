@@ -168,7 +168,7 @@ public class AttachToScreenSide : MonoBehaviour
 		{
 			transform.position = futurePos;
 			
-			OnCompleteMoving();
+			StartCoroutine(CoroutineHandler.WaitForANumberOfFrames(1, () => OnCompleteMoving()));
 		}
 	}
 	

@@ -62,6 +62,12 @@ public class BaseSelectedButtonWidget : MonoBehaviour
             StartCoroutine(MgCoroutineHelper.WaitThenCallback(waitFrameBeforeInit, () => Init()));
     }
 
+    private void OnDestroy()
+    {
+        if (_mat != null)
+            Destroy(_mat);
+    }
+
     #region MouseTouch
 
     private void OnMouseDownMT()

@@ -46,7 +46,7 @@ public class UIViewScaler : MonoBehaviour
         if (screenAspect == aspectPosCorrect[i])
         {
           var p = workCamera.transform.position.y + workCamera.orthographicSize - workCamera.orthographicSize*2 * t * newUIScale;
-          transform.localPosition = new Vector3(scale.x, p, scale.z);
+          transform.localPosition = new Vector3(transform.localPosition.x, p, transform.localPosition.z);
           break;
         }
       }

@@ -350,7 +350,7 @@ public class HScrollProxyWidget : MonoBehaviour
         if (_itemMoving || _smoothMoving || lockScroll || !gameObject.activeSelf)
             return;
 
-        if (settings.tapObjects.tapCenter == null)
+        if (settings.tapObjects.tapCenter == null && settings.tapObjects.tapLeft == null && settings.tapObjects.tapRight == null)
             return;
 
         for (int i = 0; i < _tapCenterCollider.Count; i++)
@@ -394,7 +394,7 @@ public class HScrollProxyWidget : MonoBehaviour
 
     float _Sin(float t)
     {
-        return settings.moving.amplitude * Mathf.Sin(t * Mathf.PI);
+        return settings.moving.amplitude * Mathf.Sin(t * PI05);
     }
 
     Vector3 MovingSin(Vector3 start, Vector3 move, float time)
@@ -504,7 +504,7 @@ public class HScrollProxyWidget : MonoBehaviour
                 if (checkSmooth && !_smoothMoving)
                     yield break;
                 
-                t += Time.smoothDeltaTime * f;
+                t = Mathf.Min(t + Time.smoothDeltaTime * f, 1.0f);
 
                 var v = Fmoving(start, move, t);
 
@@ -539,7 +539,7 @@ public class HScrollProxyWidget : MonoBehaviour
                 if (checkSmooth && !_smoothMoving)
                     yield break;
 
-                t += Time.smoothDeltaTime * f;
+                t = Mathf.Min(t + Time.smoothDeltaTime * f, 1.0f);
 
                 var v = Fmoving(start, move, t);
 
@@ -578,6 +578,9 @@ public class HScrollProxyWidget : MonoBehaviour
 
         for (var async = _AsyncMove(start, end, time); async.MoveNext(); )
             yield return async.Current;
+
+        if (!_smoothMoving)
+            yield break;
 
         _smoothMoving = false;
 
@@ -773,7 +776,7 @@ public class HScrollProxyWidget : MonoBehaviour
                 dir = r.deltaTranslation.x >= 0 ? 1 : -1;
             }
 
-            var time = Mathf.Clamp(settings.moving.minTime + settings.moving.stepTime * dir, settings.moving.minTime, settings.moving.maxTime);
+            var time = Mathf.Clamp(settings.moving.minTime + settings.moving.stepTime * Mathf.Abs(dir), settings.moving.minTime, settings.moving.maxTime);
 
             _v_cached.x = (CurrentItemByPos(_v_cached.x) + dir)*_itemWFull;
 

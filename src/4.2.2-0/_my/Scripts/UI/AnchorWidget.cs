@@ -138,8 +138,8 @@ public class AnchorWidget : BaseBehavior
             if (_sRealtiveAnchor)
             {
                 _sRealtiveAnchor.ResizeWidget();
-                _rRelativRend = this.relativeWidget.GetComponent<Renderer>();
             }
+            _rRelativRend = this.relativeWidget.GetComponent<Renderer>();
             _relativePos = this.relativeWidget.transform.position;
         }
 
@@ -264,6 +264,6 @@ public class AnchorWidget : BaseBehavior
 
     void Start()
     {
-        StartCoroutine(MgCoroutineHelper.WaitThenCallback(this.waitFrameToResize, _ResizeWidget));
+        StartCoroutine(MgCoroutineHelper.WaitThenCallback(this.waitFrameToResize, ResizeWidget));
     }
 }
