@@ -91,5 +91,6 @@ public static class MarkerManager{
 			_previewsInfo.Clear();
 		}
 		_previewsInfo = null;
+		_lastLeftPreview = _lastRightPreview = _lastBottomPreview = _lastTopPreview = -1;
 	}
 }

@@ -66,6 +66,18 @@ public class MainScreenTests : GameTest
     }
 
     [Fact]
+    public void ASecondPackChangeBeforeTheFirstIsHalfWayEndsOnTheSecondPack()
+    {
+        Player.Start(1024, 768);
+        Player.Tap("pack_03_Na_slugbe");
+        Player.Wait(0.2f);
+        Messenger.Broadcast("ActivateNewPack", PacksManager.NamesEnum._05_Na_vode, TouchManager.TouchType.Tap);
+        Player.Wait(1.5f);
+        Assert.Equal("Content/05_Na_vode/PagesPreview/9", Texture("9"));
+        NoErrors();
+    }
+
+    [Fact]
     public void SwipingInTheBandTurnsPacksAndWrapsAroundButNotOutsideOrWhileLocked()
     {
         Player.Start(1024, 768);

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -63,6 +64,33 @@ public class ReaderTests : GameTest
         Player.Wait(2f);
         Assert.Equal("Content/01_Na_doroge/Pages/10", PageTexture());
         NoErrors();
+    }
+
+    [Fact]
+    public void APageWithoutItsPictureStillTurnsAndLeavesThePageUnlocked()
+    {
+        string resources = Host.ResourcesPath, copy = Path.Combine(DataPath, "Resources");
+        foreach (var file in Directory.GetFiles(resources, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(copy, Path.GetRelativePath(resources, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to);
+        }
+        File.Delete(Path.Combine(copy, "Content/01_Na_doroge/Pages/5.png"));
+        Host.ResourcesPath = copy;
+        try
+        {
+            Player.Start();
+            Open("4");
+            Player.Swipe("left", new Vector2(300, 500));
+            Player.Wait(2f);
+            Assert.True(Unlocked());
+            Player.Swipe("left", new Vector2(300, 500));
+            Player.Wait(2f);
+            Assert.Equal("Content/01_Na_doroge/Pages/6", PageTexture());
+            NoErrors();
+        }
+        finally { Host.ResourcesPath = resources; }
     }
 
     [Fact]

@@ -53,7 +53,6 @@ public class PageController : MonoBehaviour {
 	private string _voicePath;
 	private string _carSoundsPath;
 	
-	private ResourceRequest _asyncLoader;
 	private float _loadingTime;
 	private bool _setRecognizers = true;
 	
@@ -105,9 +104,10 @@ public class PageController : MonoBehaviour {
 			AudioClip asset = Resources.Load(_wocSettings.uriContent + path) as AudioClip;
 			if (asset == null) {
 				Debug.LogError("Can not find audio clip by path: " + _wocSettings.uriContent + path);
-				return;
 			}
-			AudioController.AddToCategory(CarSoundsCategory, asset, path);
+			else {
+				AudioController.AddToCategory(CarSoundsCategory, asset, path);
+			}
 		}
 		
 		//Voice
@@ -413,24 +413,22 @@ public class PageController : MonoBehaviour {
 	IEnumerator AsyncImageLoad(int chosenPageIndex) {
 		string path = _wocSettings.uriContent + PacksManager.NamesDictionary[_activePackName].name + _wocSettings.uriPages + chosenPageIndex;
 		float startTime = Time.time;
-		_asyncLoader = Resources.LoadAsync(path);
-		while (!_asyncLoader.isDone) {
+		ResourceRequest asyncLoader = Resources.LoadAsync(path);
+		while (!asyncLoader.isDone) {
 			yield return null;
 		}
 		
 		Texture newIllustration = null;
-		if (_asyncLoader.asset == null) { //load + unloadAssets complete the loading animation
+		if (asyncLoader.asset == null) { //load + unloadAssets complete the loading animation
 			newIllustration = Resources.Load(path) as Texture;
 			if (newIllustration == null) {
 				if (Debug.isDebugBuild) {
 					Debug.LogWarning("Can not find texture by path: " + path);
 				}
-				yield break;
 			}
 		}
 		else {
-			newIllustration = _asyncLoader.asset as Texture;
-			_asyncLoader = null;
+			newIllustration = asyncLoader.asset as Texture;
 		}
 		
 		_loadingTime = Time.time - startTime;

@@ -49,9 +49,6 @@ public class TextController : MonoBehaviour {
     // Curent lang of UI
     private MageAppUILang _currentLang;
 
-    // For asynchronous loading
-    private ResourceRequest _asyncLoader ;
-
     // MEASURES
     private float _loadingTime;
 
@@ -71,16 +68,16 @@ public class TextController : MonoBehaviour {
     {
         string path = _wocSettings.uriContent + PacksManager.NamesDictionary[_activePackName].name + _wocSettings.uriTexts + chosenPageIndex;
         float startTime = Time.time;
-        _asyncLoader = Resources.LoadAsync(path);
+        ResourceRequest asyncLoader = Resources.LoadAsync(path);
         
         // Wait until data is loaded
-        while (!_asyncLoader.isDone)            
+        while (!asyncLoader.isDone)            
         {
             yield return null;
         }
 
         TextAsset textAsset = null;
-        if (_asyncLoader.asset == null)
+        if (asyncLoader.asset == null)
         {
             textAsset = Resources.Load(path) as TextAsset;
             if (textAsset == null)
@@ -92,8 +89,7 @@ public class TextController : MonoBehaviour {
         }
         else
         {
-            textAsset = _asyncLoader.asset as TextAsset;
-            _asyncLoader = null;
+            textAsset = asyncLoader.asset as TextAsset;
         }
         
         XmlDocument xmlDoc = new XmlDocument();

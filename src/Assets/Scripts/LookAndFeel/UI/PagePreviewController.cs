@@ -86,7 +86,7 @@ public class PagePreviewController : ButtonWidget {
             }
         }
         //get new texture
-        if (!_asyncLoader.isDone) {
+        if (_asyncLoader == null || !_asyncLoader.isDone) {
             _newPage = Resources.Load(_thisAppSettings.uriContent + PacksManager.NamesDictionary[packName].name + _thisAppSettings.uriPagePreviews + gameObject.name) as Texture;
             if (_newPage == null && Debug.isDebugBuild) Debug.LogWarning("Can not find texture by path: " + _thisAppSettings.uriContent + PacksManager.NamesDictionary[packName].name + _thisAppSettings.uriPagePreviews + gameObject.name);
         } else {
@@ -301,6 +301,7 @@ public class PagePreviewController : ButtonWidget {
         if (Messenger.eventTable.ContainsKey(EnumLibrary.Notifications[EnumLibrary.NotificationType.ShowNextScreen])) Messenger.RemoveListener<EnumLibrary.ScreenType>(EnumLibrary.Notifications[EnumLibrary.NotificationType.ShowNextScreen], OnShowNextScreen);
         if (Messenger.eventTable.ContainsKey(EnumLibrary.Notifications[EnumLibrary.NotificationType.PrepareForPuzzleGaming])) Messenger.RemoveListener<bool>(EnumLibrary.Notifications[EnumLibrary.NotificationType.PrepareForPuzzleGaming], OnPrepareForPuzzleGaming);
         if (Messenger.eventTable.ContainsKey(EnumLibrary.Notifications[EnumLibrary.NotificationType.ActivateNewPack])) Messenger.RemoveListener<PacksManager.NamesEnum, TouchManager.TouchType>(EnumLibrary.Notifications[EnumLibrary.NotificationType.ActivateNewPack], OnActivateNewPack);
+        if (Messenger.eventTable.ContainsKey(EnumLibrary.Notifications[EnumLibrary.NotificationType.EverythingIsReadyToPlay])) Messenger.RemoveListener(EnumLibrary.Notifications[EnumLibrary.NotificationType.EverythingIsReadyToPlay], OnEverythingIsReadyToPlay);
     }
 
     private Vector3 _fixedPosition;
