@@ -68,6 +68,19 @@ public class ParentalGateTests : GameTest
     }
 
     [Fact]
+    public void AGateOpenedInsideAParentViewSitsJustInFrontOfIt()
+    {
+        Player.Start();
+        var parent = new GameObject("panel");
+        parent.transform.position = new Vector3(300, -200, 50);
+        Assert.True(AppState.Instance.parentalGateSvc.CreateUIView2(p => { }, parent));
+        var view = GameObject.Find("ParentalGateUIView(Clone)").transform;
+        Assert.Same(parent.transform, view.parent);
+        Assert.Equal(new Vector3(300, -200, 49), view.position);
+        NoErrors();
+    }
+
+    [Fact]
     public void ThePictureQuizGatePassesTheRightPictureAndRejectsAWrongOne()
     {
         OpenSettings(SystemLanguage.French);

@@ -33,6 +33,9 @@ public class CPAppItemInfo : MonoBehaviour {
             return 1;
         }
         _goIcon.SetActive(true);
+        if (_goIcon.transform.parent) {
+            _goIcon.transform.parent.gameObject.SetActive(true);
+        }
 		if (iconLabelNames != null) {
 			if (_goLabels == null || _goLabels.Length != iconLabelNames.Length) {
 				_goLabels = new GameObject[iconLabelNames.Length];
@@ -97,8 +100,8 @@ public class CPAppItemInfo : MonoBehaviour {
 			}
 			
 			var goFlag = gameObject.FindChild("flag");
-			if (goFlag != null && info.appType != MageAppType.Full) {
-				goFlag.SetActive(true);
+			if (goFlag != null) {
+				goFlag.SetActive(info.appType != MageAppType.Full);
 			}
 		}
 

@@ -200,11 +200,11 @@ public class CPUIViewManager : BaseBehavior {
         };
         _recognizer.gestureCompleteEvent += (r) =>
         {
-			__isPanComplete = true;
             if (lockAppItemController || TouchInLockArea(touchLocation)) {
                 touchLocation = __blackPinch;
                 return;
             }
+			__isPanComplete = true;
 			
             _smoothDelta = _itemControllerTfm.localPosition;
             _smoothDelta.y = r.deltaTranslation.y > 0f

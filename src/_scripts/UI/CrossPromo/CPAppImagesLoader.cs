@@ -75,7 +75,14 @@ public class CPAppImagesLoader : DLCLoader
         foreach (var item in this._imagesCache)
         {
             filePath = this._localUri + MgCommonUtils.CreateFilePathAsURI(item.Key + ".png");
-            File.WriteAllBytes(filePath, item.Value);
+            try
+            {
+                File.WriteAllBytes(filePath, item.Value);
+            }
+            catch
+            {
+                this._isBreakPackRequest = true;
+            }
         }
 
         UnityTask.RunOnMain(() =>

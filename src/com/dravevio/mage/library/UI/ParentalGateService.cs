@@ -170,7 +170,7 @@ public class ParentalGateService : IParentalGateService {
 		if (null != _uiView) {
 			this._uiView = GameObject.Instantiate(_uiView) as GameObject;
 			this._uiView.transform.parent = parentUIView.transform;
-			this._uiView.transform.position = Vector3.back;
+			this._uiView.transform.localPosition = Vector3.back;
 			this._uiView.transform.localScale = Vector3.one;
 			this._uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
 			if (null != parentalGateReject) {
