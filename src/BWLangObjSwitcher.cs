@@ -53,7 +53,7 @@ public class BWLangObjSwitcher : BaseLangSwitcher{
 	private void FinishSecondPhase(){
 		_secondPhase = false;
 		_v = 0f;
-		_currentMat.SetFloat("V", _v);
+		_currentMat.SetFloat("_V", _v);
 		_currentMat.shader = ShadersKeeper.AlphaShader;
 		_color.a = 1f;
 		_currentMat.color = _color;

@@ -21,6 +21,7 @@ public class BckgMusicController : MonoBehaviour{
 		_endValue = _maxVolume;
 		_timer = 0f;
 		_isFadingIn = true;
+		_isFadingOut = false;
 	}
 
 	public void FadeOut(float duration = 0.5f){
@@ -30,6 +31,7 @@ public class BckgMusicController : MonoBehaviour{
 		_endValue = 0f;
 		_timer = 0f;
 		_isFadingOut = true;
+		_isFadingIn = false;
 	}
 
 	void Start(){

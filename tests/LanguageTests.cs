@@ -56,6 +56,29 @@ public class LanguageTests : GameTest
     }
 
     [Fact]
+    public void TheLanguageOpenerEnabledAgainStartsClosedWithItsEffectHidden()
+    {
+        Player.Start();
+        var template = GameObject.Find("btnSettings").GetComponent<OpenUIView>().uiView.transform;
+        var glow = BookScene.Plane("lang_glow", template, -700, -390, -11, 260, 900).GetComponent<Renderer>();
+        template.Find("lang_opener").GetComponent<SettingsLangOpener>().effects =
+            new[] { new SettingsLangOpener.EffectData { rend = glow, openingTime = 0.2f, closingTime = 0.2f } };
+        Player.Tap("btnSettings");
+        Player.Wait(0.5f);
+        Player.Tap("lang_opener");
+        Player.Wait(0.6f);
+        var effect = GameObject.Find("lang_glow").GetComponent<Renderer>().sharedMaterial;
+        Assert.Equal(1, effect.color.a);
+
+        var opener = GameObject.Find("lang_opener").GetComponent<SettingsLangOpener>();
+        opener.enabled = false;
+        opener.enabled = true;
+        Assert.Equal(GameObject.Find("lang_unvis").transform.position, GameObject.Find("lang_block").transform.position);
+        Assert.Equal(0, effect.color.a);
+        NoErrors();
+    }
+
+    [Fact]
     public void ASelectLangButtonSetsItsLanguageOnce()
     {
         OpenSettings();

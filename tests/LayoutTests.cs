@@ -201,6 +201,18 @@ public class LayoutTests : GameTest
     }
 
     [Fact]
+    public void AFadeByModeAfterOneWithItsOwnParamsEndsTheFadingView()
+    {
+        Player.Start(1136, 640);
+        MgScreenFaderController.Run(new FadingParams { duration = 0.2f, mode = MageAppFadingMode.OutContinued, color = Color.black, isAutoSetUIViewMode = false });
+        Player.Wait(0.3f);
+        MgScreenFaderController.Run(MageAppFadingMode.In, 0.2f);
+        Assert.True(AppState.Instance.IsShowFadingView);
+        Player.Wait(0.3f);
+        Assert.False(AppState.Instance.IsShowFadingView);
+    }
+
+    [Fact]
     public void TheStripScrollsBySwipePanAndTapSnappingToItemsUnlessBlocked()
     {
         Player.Start();

@@ -45,6 +45,12 @@ public class SettingsTests : GameTest
         Player.DragAt(Player.ScreenPointOf(voice.gameObject), new Vector2(362 + 75, Player.ScreenPointOf(voice.gameObject).y));
         Assert.InRange(PlayerPrefs.GetFloat("Voice"), 0.24f, 0.28f);
         Assert.Equal(PlayerPrefs.GetFloat("Voice") * 600 - 300, voice.position.x, 0);
+
+        // held left of its middle, the knob stops at the track's end however far the finger goes
+        Vector2 grip = Player.ScreenPointOf(voice.gameObject) - new Vector2(20, 0);
+        Player.DragAt(grip, new Vector2(648, grip.y));
+        Assert.Equal(300, voice.position.x, 0);
+        Assert.Equal(1f, PlayerPrefs.GetFloat("Voice"), 2);
         NoErrors();
     }
 
@@ -113,6 +119,15 @@ public class SettingsTests : GameTest
         Player.Wait(0.7f);
         Assert.Equal(0f, music.volume);
         AppState.Instance.lockWidgets = false;
+        Player.Tap("MusicSlider");
+        Player.Wait(0.7f);
+        Assert.Equal(0.3f, music.volume);
+        Assert.Equal(1, PlayerPrefs.GetInt("BckgMusic"));
+
+        // switched off, the settings closed and opened again and switched back on before the fade-out ends
+        Player.Tap("MusicSlider");
+        Player.Key(KeyCode.Escape);
+        Player.Tap("btnSettings");
         Player.Tap("MusicSlider");
         Player.Wait(0.7f);
         Assert.Equal(0.3f, music.volume);

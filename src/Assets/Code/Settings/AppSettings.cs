@@ -108,6 +108,9 @@ public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSeri
           _appDomains = new Dictionary<RuntimePlatform, Dictionary<string, AppDomainSettings>>();
         }
       } else {
+        if (_appDomains == null) {
+          _appDomains = new Dictionary<RuntimePlatform, Dictionary<string, AppDomainSettings>>();
+        }
         _appDomains.SafeSet(RuntimePlatform.Android, value);
       }
     }

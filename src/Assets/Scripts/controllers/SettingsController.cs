@@ -237,7 +237,7 @@ public class SettingsController : MonoBehaviour {
 
 				float objX = mousePosition.x - touchShift;
 
-				if (_buttonMovementRect.Contains(new Vector2(mousePosition.x, objX)) == false) {
+				if (_buttonMovementRect.Contains(new Vector2(objX, mousePosition.y)) == false) {
 					if (objX < _buttonMovementRect.xMin) {
 						objX = _buttonMovementRect.xMin;
 					} else if (objX > _buttonMovementRect.xMax) {

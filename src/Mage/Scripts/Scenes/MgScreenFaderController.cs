@@ -117,8 +117,11 @@ public class MgScreenFaderController : GlobalSingletonBehaviourStd<MgScreenFader
 
 		MgScreenFaderController SELF = GlobalSingletonBehaviourStd<MgScreenFaderController>.Instance;
 		if (SELF != null) {
+			SELF.fadingParams.isAutoSetUIViewMode = AppSettings.Instance.Effect.fading.isAutoSetUIViewMode;
 			if (duration > 0) {
 				SELF.fadingParams.duration = duration;
+			} else {
+				SELF.fadingParams.duration = AppSettings.Instance.Effect.fading.duration;
 			}
 			SELF.OnFading(mode);
 		} else {

@@ -111,6 +111,7 @@ public class SettingsLangOpener : ButtonWidget {
 
         for (int i = 0; i < _effects.Length; i++) {
             if (_effects[i].mat != null) {
+                _effects[i].Minimize();
                 _elementsNumber++;
             }
         }
