@@ -34,7 +34,7 @@ public class ParentalGateControllerUni : BaseParentalGateController
 	void Awake()
 	{
 		// для смещения рандома на каждом кадре
-		Random.seed = (int)Time.time;
+		Random.seed = (int)(Time.time * 1000);
 
 		AppState.Instance.UIViewMode |= MageAppUIViewMode.ParentalGateView;
 
