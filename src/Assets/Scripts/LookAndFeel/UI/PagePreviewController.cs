@@ -283,10 +283,10 @@ public class PagePreviewController : ButtonWidget {
     }
 
     protected override void DoTouch() {
-        string personEvent = GetType().Name;
+        string eventName = GetType().Name;
         Dictionary<string, object> eventInfo = new Dictionary<string, object>();
         eventInfo.Add("packName", PacksManager.NamesDictionary[_activePackName].name);
-        Analytics.CustomEvent(personEvent, eventInfo);
+        Analytics.CustomEvent(eventName, eventInfo);
         Messenger.Broadcast(EnumLibrary.Notifications[EnumLibrary.NotificationType.ShowNextScreen], EnumLibrary.ScreenType.Reader);
         Messenger.Broadcast(EnumLibrary.Notifications[EnumLibrary.NotificationType.ChangePage], _thisPreviewIndex);
         if (Messenger.eventTable.ContainsKey(LA_UIEventProxyState.stampAndLockEvent)) {
