@@ -138,18 +138,18 @@ public class PageController : MonoBehaviour {
 			if (CamerasManager.DeviceType == DeviceInterfaceType.BigDevice) {
 				int complexDividerIndex = 0;
 				float hideTime = _stripSize.x / 2 / (Mathf.Abs(_leftTarget.x - _centerTarget.x) / _wocSettings.changingPageTime);
-				Vector3 tmp;
+				Vector3 prevPageTarget;
 				if ((_activePageIndex > chosenPageIndex && 
 					!(_activePageIndex == 10 && chosenPageIndex == 1 && _isSwipe)) || 
 					(_activePageIndex == 1 && chosenPageIndex == 10 && _isSwipe)) {
 					complexDividerIndex = 1;
 					_pagesComponents[_activePageObj].c_transform.position = _leftTarget;
-					tmp = _rightTarget;
+					prevPageTarget = _rightTarget;
 				}
 				else {
 					complexDividerIndex = 0;
 					_pagesComponents[_activePageObj].c_transform.position = _rightTarget;
-					tmp = _leftTarget;
+					prevPageTarget = _leftTarget;
 				}
 				
 				float directionMultiplier = complexDividerIndex == 1 ? 1 : -1;
@@ -197,7 +197,7 @@ public class PageController : MonoBehaviour {
 				HOTween.To(
 					_pagesComponents[prevObj].c_transform, 
 					_wocSettings.changingPageTime, 
-					new TweenParms().Prop("position", tmp)
+					new TweenParms().Prop("position", prevPageTarget)
 					.Ease(_easeType)
 				);
 				
@@ -226,18 +226,18 @@ public class PageController : MonoBehaviour {
 				if (MarkerManager.PreviewsInfo[_activePageIndex].line == MarkerManager.PreviewsInfo[chosenPageIndex].line || 
 					(_isSwipe && (_swipeRecognizer.completedSwipeDirection == TKSwipeDirection.Left || 
 					_swipeRecognizer.completedSwipeDirection == TKSwipeDirection.Right))) {
-					Vector3 tmp;
+					Vector3 prevPageTarget;
 					Vector3 dividerTarget = _dividers[0].transform.position;
 					if ((_activePageIndex > chosenPageIndex && MarkerManager.PreviewsInfo[_activePageIndex].line == MarkerManager.PreviewsInfo[chosenPageIndex].line) || 
 						(_isSwipe && _activePageIndex < chosenPageIndex && futureBarIndex != prevBarIndex)) {
 						_pagesComponents[_activePageObj].c_transform.position = _leftTarget;
-						tmp = _rightTarget;
+						prevPageTarget = _rightTarget;
 						_dividers[0].transform.position = new Vector3(_centerTarget.x - _pageHalfSize.x - _stripSize.x / 2, _dividers[0].transform.position.y, _dividers[0].transform.position.z);
 						dividerTarget.x = _centerTarget.x + _pageHalfSize.x + _stripSize.x / 2;
 					}
 					else {
 						_pagesComponents[_activePageObj].c_transform.position = _rightTarget;
-						tmp = _leftTarget;
+						prevPageTarget = _leftTarget;
 						_dividers[0].transform.position = new Vector3(_centerTarget.x + _pageHalfSize.x + _stripSize.x / 2, _dividers[0].transform.position.y, _dividers[0].transform.position.z);
 						dividerTarget.x = _centerTarget.x - _pageHalfSize.x - _stripSize.x / 2;
 					}
@@ -253,7 +253,7 @@ public class PageController : MonoBehaviour {
 					HOTween.To(
 						_pagesComponents[prevObj].c_transform, 
 						_wocSettings.changingPageTime, 
-						new TweenParms().Prop("position", tmp)
+						new TweenParms().Prop("position", prevPageTarget)
 						.Ease(_easeType)
 					);
 					
