@@ -519,24 +519,24 @@ public class PageController : MonoBehaviour {
 		case EnumLibrary.ScreenType.Main:
 			StopAllSounds(_activePageIndex, _wocSettings.changingSceneTime * 0.7f);
 			
-			Vector3 fiakerTarget = _centerTarget;
+			Vector3 offscreenTarget = _centerTarget;
 			
 			if (CamerasManager.DeviceType == DeviceInterfaceType.BigDevice) {
 				if (_activePageIndex <= 5) { //goes to left
-					fiakerTarget = new Vector3(CamerasManager.main.ScreenRectInUnits.xMin - 1.2f * _pageHalfSize.x, _leftTarget.y, _leftTarget.z);
-					fiakerTarget.x -= _stripSize.x;
+					offscreenTarget = new Vector3(CamerasManager.main.ScreenRectInUnits.xMin - 1.2f * _pageHalfSize.x, _leftTarget.y, _leftTarget.z);
+					offscreenTarget.x -= _stripSize.x;
 				}
 				else { //goes to right
-					fiakerTarget = new Vector3(CamerasManager.main.ScreenRectInUnits.xMax + 1.2f * _pageHalfSize.x, _rightTarget.y, _rightTarget.z);
-					fiakerTarget.x += _stripSize.x;
+					offscreenTarget = new Vector3(CamerasManager.main.ScreenRectInUnits.xMax + 1.2f * _pageHalfSize.x, _rightTarget.y, _rightTarget.z);
+					offscreenTarget.x += _stripSize.x;
 				}
 				HOTween.To(_dividers[0].transform, _wocSettings.changingSceneTime * 0.6f, new TweenParms()
-					.Prop("position", new Vector3(fiakerTarget.x - _pageHalfSize.x, _dividers[0].transform.position.y, _dividers[0].transform.position.z))
+					.Prop("position", new Vector3(offscreenTarget.x - _pageHalfSize.x, _dividers[0].transform.position.y, _dividers[0].transform.position.z))
 					.Ease(_easeType)
 					.Delay(_wocSettings.changingSceneTime * 0.1f) //wait unload last animation
 				);
 				HOTween.To(_dividers[1].transform, _wocSettings.changingSceneTime * 0.6f, new TweenParms()
-					.Prop("position", new Vector3(fiakerTarget.x + _pageHalfSize.x, _dividers[1].transform.position.y, _dividers[1].transform.position.z))
+					.Prop("position", new Vector3(offscreenTarget.x + _pageHalfSize.x, _dividers[1].transform.position.y, _dividers[1].transform.position.z))
 					.Ease(_easeType)
 					.Delay(_wocSettings.changingSceneTime * 0.1f) //wait unload last animation
 				);
@@ -544,10 +544,10 @@ public class PageController : MonoBehaviour {
 			else if (CamerasManager.DeviceType == DeviceInterfaceType.SmallDevice) {
 				int barIndex = ((_activePageIndex % 5) == 0) ? 5 : (_activePageIndex % 5);
 				if (barIndex < 3) { //Лист располагается сверху
-					fiakerTarget = new Vector3(_bottomTarget.x, CamerasManager.main.ScreenRectInUnits.yMin - 1.2f * _pageHalfSize.y, _bottomTarget.z);
+					offscreenTarget = new Vector3(_bottomTarget.x, CamerasManager.main.ScreenRectInUnits.yMin - 1.2f * _pageHalfSize.y, _bottomTarget.z);
 				}
 				else { //Лист располагается снизу
-					fiakerTarget = new Vector3(_topTarget.x, CamerasManager.main.ScreenRectInUnits.yMax + 1.2f * _pageHalfSize.y, _topTarget.z);
+					offscreenTarget = new Vector3(_topTarget.x, CamerasManager.main.ScreenRectInUnits.yMax + 1.2f * _pageHalfSize.y, _topTarget.z);
 				}
 				_dividers[0].transform.position = new Vector3(CamerasManager.main.ScreenRectInUnits.xMin - 2 * _stripSize.x, _dividers[0].transform.position.y, _dividers[0].transform.position.z);
 			}
@@ -558,7 +558,7 @@ public class PageController : MonoBehaviour {
 			_pagesComponents[prevObj].c_transform.position = new Vector3(CamerasManager.main.ScreenRectInUnits.xMin - 1.2f * _pageHalfSize.x, _leftTarget.y, _leftTarget.z);
 			
 			HOTween.To(_pagesComponents[_activePageObj].c_transform, _wocSettings.changingSceneTime * 0.6f, new TweenParms()
-				.Prop("position", fiakerTarget)
+				.Prop("position", offscreenTarget)
 				.Ease(_easeType)
 				.Delay(_wocSettings.changingSceneTime * 0.1f) //wait unload last animation
 			);
