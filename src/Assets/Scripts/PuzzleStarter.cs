@@ -72,9 +72,9 @@ public class PuzzleStarter : MonoBehaviour
 		EngineObj = Instantiate(Resources.Load("Prefabs/Engine")) as GameObject;
 		PuzzleObj = Instantiate(prefab) as GameObject;
 		PuzzleObj.transform.parent = Content.transform;
-		Vector3 pos4 = PuzzleObj.transform.localPosition;
-		pos4.y = 0;
-		PuzzleObj.transform.localPosition = pos4;
+		Vector3 localPos = PuzzleObj.transform.localPosition;
+		localPos.y = 0;
+		PuzzleObj.transform.localPosition = localPos;
 		
 		Messenger.Broadcast(
 			"PuzzleGameInitialized",
