@@ -738,7 +738,7 @@ public class ButtonReactions_Puzzle:MonoBehaviour {
             goPos.x = Background.transform.position.x;
             goPos.y = Background.transform.position.y;
             goPos.z = Background.transform.position.z - 20;
-            RotatingObj rObj = new RotatingObj(gObj, 360 * Vector3.forward, (bool) transform, 2 * MovingInterval);
+            RotatingObj rObj = new RotatingObj(gObj, 360 * Vector3.forward, transform, 2 * MovingInterval);
             MovingObj mObj = new MovingObj(gObj, goPos, false, true, MovingInterval, false);
         }
 
