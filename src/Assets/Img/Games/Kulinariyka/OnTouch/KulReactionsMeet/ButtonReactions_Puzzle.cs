@@ -490,9 +490,7 @@ public class ButtonReactions_Puzzle:MonoBehaviour {
         float bckgKnifeW = _bckgKnifeTxtr.width;
         float bckgKnifeH = _bckgKnifeTxtr.height;
 
-        float Y = bckgKnifeH/OrigImage.GetComponent<Renderer>().bounds.size.y;
-
-        return Y;
+        return bckgKnifeH/OrigImage.GetComponent<Renderer>().bounds.size.y;
     }
     private Texture BackgroundClone;
 
