@@ -111,7 +111,7 @@ public class PagePreviewController : ButtonWidget {
 
     private void ChangePackAction(PacksManager.NamesEnum chosenPackName, TouchManager.TouchType touchType) {
         if (_appInfo.ActiveAppType == MageAppType.Lite && _lockTr != null) _lockTr.parent = _cachedTransform; //UP
-        int flag = 0;
+        int direction = 0;
         if (_activePackName == PacksManager.NamesEnum.None) _activePackName = chosenPackName;
         int activePackIndex = PacksManager.NamesDictionary[_activePackName].index;
         int chosenPackIndex = PacksManager.NamesDictionary[chosenPackName].index;
@@ -119,20 +119,20 @@ public class PagePreviewController : ButtonWidget {
         bool nextPackIsPromo = chosenPackIndex >= PacksManager.promoPackStartIndex;
         if (((activePackIndex == 1 && chosenPackIndex == PacksManager.PacksNumber) || (chosenPackIndex == 1 && activePackIndex == PacksManager.PacksNumber)) && touchType == TouchManager.TouchType.Swipe) {
             if (activePackIndex < chosenPackIndex)
-                flag = (_thisPreviewIndex > 5) ? 2 : 1;
+                direction = (_thisPreviewIndex > 5) ? 2 : 1;
             else
-                flag = (_thisPreviewIndex <= 5) ? 2 : 1;
+                direction = (_thisPreviewIndex <= 5) ? 2 : 1;
         } else {
             if (activePackIndex < chosenPackIndex)
-                flag = (_thisPreviewIndex <= 5) ? 2 : 1;
+                direction = (_thisPreviewIndex <= 5) ? 2 : 1;
             else
-                flag = (_thisPreviewIndex > 5) ? 2 : 1;
+                direction = (_thisPreviewIndex > 5) ? 2 : 1;
         }
         _activePackName = chosenPackName;
         if (!nextPackIsPromo) _asyncLoader = Resources.LoadAsync(_thisAppSettings.uriContent + PacksManager.NamesDictionary[chosenPackName].name + _thisAppSettings.uriPagePreviews + gameObject.name);
         float fullSequenceLength = _thisAppSettings.changingPackTime;
         Vector3 leftTarget = _startTarget, halfPathNewPosition = _startTarget;
-        switch (flag) {
+        switch (direction) {
             case 1:
                 leftTarget.x = Camera.main.aspect * Camera.main.orthographicSize * 2f + _startTarget.x;
                 halfPathNewPosition.x = _startTarget.x - Camera.main.aspect * Camera.main.orthographicSize * 2f;
