@@ -624,7 +624,7 @@ public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSeri
     private const string defaultUrlHome = "http://cyredor.com";    
 
     [InspectorComment(FullInspector.CommentType.None, "Screen SleepTimeout.NeverSleep = -1 or SleepTimeout.SystemSetting = -2")]
-    public int sleepTimeout = (int)UnityEngine.SleepTimeout.NeverSleep;
+    public int sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
   }
 
   [Serializable]
