@@ -719,8 +719,7 @@ public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSeri
       private set {
         if (_bundleVersions == null) { _bundleVersions = new Dictionary<CyreDorType, string>(); }
         _bundleVersions.SafeSet(_activeAppType, value);
-        var ver = value;
-        var v = GetVersion(ver);
+        var v = GetVersion(value);
       }
     }
     public void UpdateBuildVersion(string newVersion, bool updatePlayerSetings = true) {
@@ -799,8 +798,7 @@ public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSeri
       if (string.IsNullOrEmpty(appId)) {
         appId = AppId;
       }
-      string uri = "market://details?id=" + appId;
-      return uri;
+      return "market://details?id=" + appId;
     }
 
     private string _fullVersionAppUrlScheme = string.Empty;
@@ -941,7 +939,7 @@ public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSeri
       }
       string bundleId = _shortBundleIds.SafeGet(appType, string.Empty);
       if (string.IsNullOrEmpty(bundleId)) {
-        return GetSafePrefixBundleId() + ".*"; ;
+        return GetSafePrefixBundleId() + ".*";
       } else {
         return GetSafePrefixBundleId() + "." + bundleId;
       }
@@ -985,8 +983,7 @@ public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSeri
         if (_splitBinary == null) {
           _splitBinary = new Dictionary<CyreDorType, bool>() { { CyreDorType.Full, false }, { CyreDorType.Lite, false }, { CyreDorType.Single, false } };
         }
-        bool val = _splitBinary.SafeGet(_activeAppType, false);
-        return val;
+        return _splitBinary.SafeGet(_activeAppType, false);
       }
       set {
         if (_splitBinary == null) {
@@ -1011,8 +1008,7 @@ public class AppSettings : BaseScriptableObject<FullInspector.FullSerializerSeri
         if (_usePatchOBB == null) {
           _usePatchOBB = new Dictionary<CyreDorType, bool>() { { CyreDorType.Full, false }, { CyreDorType.Lite, false }, { CyreDorType.Single, false } };
         }
-        bool val = value;
-        _usePatchOBB.SafeSet(_activeAppType, val);
+        _usePatchOBB.SafeSet(_activeAppType, value);
       }
     }
 
