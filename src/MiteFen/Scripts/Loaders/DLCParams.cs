@@ -22,7 +22,7 @@ public class DLCUtils
   {
     try
     {
-      var texObj = (Texture2D) null;
+      Texture2D texObj = null;
       var bytes = System.IO.File.ReadAllBytes(fileUri);
       if (bytes != null)
       {
@@ -76,7 +76,7 @@ public class DLCUtils
       {
         return Texture2D.blackTexture;
       }
-      var textureSize = (int) Mathf.Sqrt((float) (2 * (bytes.GetLength(0) - headerSize)));
+      var textureSize = (int) Mathf.Sqrt(2 * (bytes.GetLength(0) - headerSize));
       if (!Mathf.IsPowerOfTwo(textureSize))
       {
         textureSize = 256;
