@@ -80,7 +80,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
             }
             else if(apps.ContainsKey(MageAppType.Lite))
             {
-                string appId2 = appId;
+                string fullAppId = appId;
                 appId = apps[MageAppType.Lite].appId;
                 appUri = MgCommonUtils.GetAppLocalUri(appId);
                 if(SysUtilsProxy.AppIsInstalled(appUri))
@@ -92,7 +92,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
                 {
                     _appLinkLocal[appKey] = false;
                     if (AppSettings.Instance.appInfo.ActiveAppType == MageAppType.Full)
-                        MgCommonUtils.GetAppInStore(appId2);
+                        MgCommonUtils.GetAppInStore(fullAppId);
                     else
                         MgCommonUtils.GetAppInStore(appId);
                 }
