@@ -64,8 +64,7 @@ namespace Beldero.Utils {
                 arr.Add(e.v0.id);
                 arr.Add(e.v1.id);
             }
-            GraphMesh result = new GraphMesh(arr.ToArray(), 2);
-            return result;
+            return new GraphMesh(arr.ToArray(), 2);
         }
 
         public IEnumerable<Edge> EdgesOfRank(int n_min, int n_max = -1) {
