@@ -1,6 +1,6 @@
 // Stand-in for Foundation.Tasks' UnityTask (Nicholas Ventimiglia): Run on a thread-pool thread, RunOnMain
 // queued to the engine's main thread (drained in the Update of a hidden persistent dispatcher object), Delay.
-// Threading decision: engine objects may only be created on the main thread, so the dispatcher is created
+// Engine objects may only be created on the main thread, so the dispatcher is created
 // lazily by Run() (the game calls it from the main thread) or by RunOnMain() when it is not called from a
 // UnityTask.Run worker; RunOnMain from a worker only enqueues. A destroyed dispatcher (== null) is recreated
 // the same way. A worker posts to the queue that was current when it was started, so actions queued by
