@@ -46,14 +46,14 @@ public class CameraSizeController : MonoBehaviour
 		var maximalPossibleSize = Mathf.FloorToInt(
 			smallestSize * (CamerasManager.AspectsMaxValues[CamerasManager.DeviceAspect] / GetComponent<Camera>().aspect));
 		
-		var sizesAreDifferent = Mathf.Abs(smallestSize - maximalPossibleSize) < 5f;
+		var sizesAreClose = Mathf.Abs(smallestSize - maximalPossibleSize) < 5f;
 		
 		#region Special case - really wide 4:3 device
 		
 		AppState.unnormalDevice = false;
 		
 		if (CamerasManager.DeviceAspect == DeviceAspectRatio.FourToThree && 
-			!sizesAreDifferent && 
+			!sizesAreClose && 
 			(smallestSize - maximalPossibleSize) < 0f)
 		{
 			AppState.unnormalDevice = true;
@@ -69,7 +69,7 @@ public class CameraSizeController : MonoBehaviour
 				GlobalSingletonBehaviourStd<AppState>.Instance.Aspect));
 		
 		// Anyway
-		smallestSize = sizesAreDifferent ? smallestSize : maximalPossibleSize;
+		smallestSize = sizesAreClose ? smallestSize : maximalPossibleSize;
 		
 		GetComponent<Camera>().orthographicSize = smallestSize;
 		
