@@ -173,10 +173,10 @@ public struct ScreenRect
 	}
 
 	// Accessors
-	public float xMin { get { return (float)_x; } }
-	public float xMax { get { return (float)_x + width; } }
-	public float yMin { get { return (float)_y; } }
-	public float yMax { get { return (float)_y + height; } }
+	public float xMin { get { return _x; } }
+	public float xMax { get { return _x + width; } }
+	public float yMin { get { return _y; } }
+	public float yMax { get { return _y + height; } }
 
 	#region IMPLEMENTATION
 	public void Refresh(Vector3 center)
