@@ -49,7 +49,7 @@ namespace EngineObjects
 			
 			BounceTime=0f;
 			bBouncing=true;
-			Omega=NumOfBounceCycles*2*3.1415927f;
+			Omega=NumOfBounceCycles*2*Mathf.PI;
 			BounceAmplitude=_BounceAmplitude;
 			BounceDuration=_BounceDuration;
 			Decrement=_Decrement;
