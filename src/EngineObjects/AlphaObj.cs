@@ -67,7 +67,7 @@ namespace EngineObjects
                 timer = 0f;
                 shift = FinalAlpha - OrigAlpha;
 
-                GeneralGameObject ggObj1 = new GeneralGameObject(this);
+                new GeneralGameObject(this);
                 AlphaObjects.Add(this);
 			
 			}
@@ -77,7 +77,7 @@ namespace EngineObjects
 				Transform T=gObj.transform;
 				foreach (Transform ChildCandidate in T)
 				{
-					AlphaObj new_aObj=new AlphaObj(ChildCandidate.gameObject,_FinalAlpha, _bDeleteWhenFinish, _TimeScale,bApplyToChildren);
+					new AlphaObj(ChildCandidate.gameObject,_FinalAlpha, _bDeleteWhenFinish, _TimeScale,bApplyToChildren);
 				}
 			}
 		}
@@ -228,8 +228,6 @@ namespace EngineObjects
 			                                        bool bDeleteWhenFinish=false, 
 			                                        float z=Mathf.Infinity)
 		{			
-			AlphaObj aObj=null;
-			
 			float GlobalCameraHeight=Camera.main.orthographicSize*2.1f;
             float GlobalCameraWidth = GlobalCameraHeight * Camera.main.aspect;
             Rect r = new Rect(0f, 0f, GlobalCameraWidth, GlobalCameraHeight);
@@ -265,7 +263,7 @@ namespace EngineObjects
 				float FinalAlpha=0.0f;
 				if (bFromZeroToOne) {FinalAlpha=1.0f;}
 						
-				aObj = new AlphaObj(FadingScreen,FinalAlpha,bDeleteWhenFinish,_TimeScale);
+				new AlphaObj(FadingScreen,FinalAlpha,bDeleteWhenFinish,_TimeScale);
 			}
 					
 			return FadingScreen;

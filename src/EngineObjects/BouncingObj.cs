@@ -69,7 +69,7 @@ namespace EngineObjects
 			
 			BouncingObjects.Add(this);
 
-            GeneralGameObject ggObj = new GeneralGameObject(this);
+            new GeneralGameObject(this);
 		}
 		
 		public static void Bounce()
@@ -145,7 +145,7 @@ namespace EngineObjects
 		
 		public static void CreateStandardBounceObj(GameObject gObj)
 		{
-			BouncingObj sbd=new BouncingObj(gObj,
+			new BouncingObj(gObj,
 										            2f,
 										            0.1f,
 										            1.5f,

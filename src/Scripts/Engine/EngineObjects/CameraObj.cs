@@ -48,7 +48,7 @@ public class CameraPanObj
             cam = Camera.main;
         }
 
-        CameraPanObj Cam = new CameraPanObj(cam, _FinalSize, Interval);
+        new CameraPanObj(cam, _FinalSize, Interval);
     }
 
     //------------------------------------

@@ -70,7 +70,7 @@ public class MovingObj
             shift = FinalPos;
         }
 
-		GeneralGameObject GO = new GeneralGameObject(this);
+		new GeneralGameObject(this);
 		MovObjects.Add(this);
 
 	}
@@ -83,7 +83,7 @@ public class MovingObj
 		                                  float _TimeScale = 1f, bool _bLockWhenFinish = false)
 	{
 
-		MovingObj mObj = new MovingObj(_gObj, _FinalPos, _bItIsLocalShift,
+		new MovingObj(_gObj, _FinalPos, _bItIsLocalShift,
 		                              _bDeleteWhenFinish, _TimeScale, _bLockWhenFinish);
 
     }

@@ -58,7 +58,7 @@ public class RotatingObj
 
 		shift = FinalAngle - OrigAngle; 
 
-		GeneralGameObject GO = new GeneralGameObject(this);
+		new GeneralGameObject(this);
 		RotatingObjects.Add(this);
     }
 

@@ -51,7 +51,7 @@ public class ScalingObj
 		timer = 0;
 		shift = FinalScale - OrigScale;
 
-		GeneralGameObject GO = new GeneralGameObject(this);
+		new GeneralGameObject(this);
 		ScalingObjects.Add(this);
     }
 
@@ -77,7 +77,7 @@ public class ScalingObj
         timer = 0;
         shift = FinalScale - OrigScale;
 
-        GeneralGameObject GO = new GeneralGameObject(this);
+        new GeneralGameObject(this);
         ScalingObjects.Add(this);
     }
 
@@ -94,7 +94,7 @@ public class ScalingObj
     //---------------------------
     public static void CreateScalingObj(GameObject _gObj, Vector3 _FinalScale, bool _bDeleteWhenFinish = false, float _TimeScale = 1f)
     {
-        ScalingObj g = new ScalingObj(_gObj, _FinalScale, _bDeleteWhenFinish, _TimeScale);
+        new ScalingObj(_gObj, _FinalScale, _bDeleteWhenFinish, _TimeScale);
     }
 
 

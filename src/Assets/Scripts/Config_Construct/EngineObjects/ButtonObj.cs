@@ -70,7 +70,6 @@ namespace EngineObjects
 			gObj.AddComponent<MeshFilter>();
 
 			MeshFilter meshF = gObj.GetComponent<MeshFilter>();
-			Rect rTmp = new Rect(0, 0, wdt, hgt);
 			meshF.sharedMesh = MeshUtils.CreateRectMesh(wdt, hgt);
 			meshF.sharedMesh.name = gObj.name;
             
@@ -109,7 +108,6 @@ namespace EngineObjects
 			gObj.AddComponent<MeshFilter>();
 
 			MeshFilter meshF = gObj.GetComponent<MeshFilter>();
-			Rect rTmp = new Rect(0, 0, wdt, hgt);
 			meshF.sharedMesh = MeshUtils.CreateRectMesh(wdt, hgt);
 			meshF.sharedMesh.name = gObj.name;
 
@@ -250,7 +248,7 @@ namespace EngineObjects
 				}
 				if (!GeneralGameObject.GeneralObjectsList.ContainsKey(gObj))
 				{
-					GeneralGameObject grptObj = new GeneralGameObject(btnPrms);
+					new GeneralGameObject(btnPrms);
 				}
 			}
 
