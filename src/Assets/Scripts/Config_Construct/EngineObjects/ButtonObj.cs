@@ -170,15 +170,11 @@ namespace EngineObjects
 				ButtonsList = new Dictionary<GameObject, ButtonObjParams>();
 			}
 
-			ButtonObjParams btnPrms = null;
-
-			btnPrms = CreateButtonObj(
+			return CreateButtonObj(
 				gO,
 				BtnArea,
 				ButtonGroup,
 				BtnType);
-
-			return btnPrms;
 		}
 
 

@@ -208,9 +208,7 @@ namespace EngineObjects
 					break;
 				}
 			}
-			ButtonObjParams Ret = null;
-			Ret = ButtonObj.CreateButtonObj(gObj, Area, Group, Type);
-			return Ret;
+			return ButtonObj.CreateButtonObj(gObj, Area, Group, Type);
 		}
 
 		static GameObject CreateGameObj(string name, string Pos, string Scale, string PathToTexture, string ParentName, string SceneName)
