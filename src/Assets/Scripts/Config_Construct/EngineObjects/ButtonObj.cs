@@ -151,10 +151,10 @@ namespace EngineObjects
 			if (CreatedObjects.ContainsKey(ObjectName))
 			{
 				GameObject gObj = CreatedObjects[ObjectName];
-				string sTmp1 = gObj.GetComponent<Renderer>().sharedMaterial.mainTexture.name.Trim();
-				string sTmp2 = System.IO.Path.GetFileNameWithoutExtension(PathToObjTexture).Trim();
+				string CreatedTexName = gObj.GetComponent<Renderer>().sharedMaterial.mainTexture.name.Trim();
+				string WantedTexName = System.IO.Path.GetFileNameWithoutExtension(PathToObjTexture).Trim();
 
-				if (sTmp1 == sTmp2)
+				if (CreatedTexName == WantedTexName)
 				{
 					gO = CreatedObjects[ObjectName];
 				}
