@@ -52,13 +52,13 @@ namespace EngineObjects
 
 			for (int i = 0; i < SplittedParamArr.Length; i++)
 			{
-				string[] sTmp = SplittedParamArr[i].Split(FirstNameSeparator.ToCharArray());
-				switch (sTmp[0].Trim().ToLower())
+				string[] SplittedParam = SplittedParamArr[i].Split(FirstNameSeparator.ToCharArray());
+				switch (SplittedParam[0].Trim().ToLower())
 				{
 					case "camera":
 						Camera cam = Camera.main;
 
-						string[] splt = sTmp[1].Split(ValueSeparator.ToCharArray());
+						string[] splt = SplittedParam[1].Split(ValueSeparator.ToCharArray());
 						int ii = 0;
 						Color bckgrnd = new Color(float.Parse(splt[ii++]), float.Parse(splt[ii++]), float.Parse(splt[ii++]), float.Parse(splt[ii++]));
 
@@ -72,9 +72,9 @@ namespace EngineObjects
 						cam.transform.position = pos;
 						break;
 					default:
-						for (int j = 0; j < sTmp.Length; j++)
+						for (int j = 0; j < SplittedParam.Length; j++)
 						{
-							ParseButtonInfo(sTmp[j], SceneName);
+							ParseButtonInfo(SplittedParam[j], SceneName);
 						}
 						break;
 
