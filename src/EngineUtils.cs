@@ -88,12 +88,12 @@ namespace EngineObjects
             if (!Directory.Exists(DirectoryPath))
             {
                 Directory.CreateDirectory(DirectoryPath);
-                int num = 0;
+                int attempts = 0;
                 while (!Directory.Exists(DirectoryPath))
                 {
                     Thread.Sleep(100);
-                    num++;
-                    if (num >= 10)
+                    attempts++;
+                    if (attempts >= 10)
                     {
                         break;
                     }
