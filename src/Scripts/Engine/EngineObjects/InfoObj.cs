@@ -131,17 +131,17 @@ public class InfoObj
 
     	foreach ( KeyValuePair < ButtonGroupType, ButtonsGroup> g in ButtonsGroup.GroupsList)
         {
-            bool condition = false;
+            bool bAlreadySaved = false;
             foreach (GroupState state in PreviouslyLockedGroups)
             {
                 if (state.Grp == g.Value)
                 {
-                    condition = true;
+                    bAlreadySaved = true;
                     break;
                 }
             }
 
-            if (!condition)
+            if (!bAlreadySaved)
             {
                 GroupState state = new GroupState();
                 state.Grp = g.Value;
