@@ -41,15 +41,15 @@ namespace EngineObjects
 				AlphaObjects=new List<AlphaObj>();
 			}
 			
-			bool bShowMessage=false;
+			bool bHasColor=false;
 			gObj=_gObj;
 			
 			if (gObj.GetComponent<Renderer>()!=null && gObj.GetComponent<Renderer>().sharedMaterial!=null && gObj.GetComponent<Renderer>().sharedMaterial.HasProperty("_Color"))
 			{
-				bShowMessage=true;
+				bHasColor=true;
 			}
 			
-			if (bShowMessage)
+			if (bHasColor)
 			{				
 				gObj.GetComponent<Renderer>().enabled=true;
 				
@@ -98,15 +98,15 @@ namespace EngineObjects
             }
 
 
-            bool bShowMessage = false;
+            bool bHasColor = false;
 
             if (wObj.GetComponent<Renderer>() != null && wObj.GetComponent<Renderer>().sharedMaterial != null &&
                 wObj.GetComponent<Renderer>().sharedMaterial.HasProperty("_Color"))
             {
-                bShowMessage = true;
+                bHasColor = true;
             }
 
-            if (bShowMessage)
+            if (bHasColor)
             {
                 wObj.GetComponent<Renderer>().enabled = true;
 
