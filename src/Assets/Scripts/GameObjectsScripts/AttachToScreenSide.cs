@@ -142,10 +142,10 @@ public class AttachToScreenSide : MonoBehaviour
 		// Move corresponding to camera size
 		if (animateMovement)
 		{
-			var notes = new Sequence(new SequenceParms().OnComplete(OnCompleteMoving));
+			var sequence = new Sequence(new SequenceParms().OnComplete(OnCompleteMoving));
 			if (Mathf.Abs(futurePos.x - transform.position.x) > 10f)
 			{
-				notes.Append(HOTween.To(
+				sequence.Append(HOTween.To(
 					transform, 
 					1f, 
 					new TweenParms().Prop("position", futurePos).Ease(EaseType.EaseInCubic)));
@@ -156,13 +156,13 @@ public class AttachToScreenSide : MonoBehaviour
 					Mathf.Abs((futurePos - transform.position).x), 
 					Mathf.Abs((futurePos - transform.position).y));
 				
-				notes.Append(HOTween.To(
+				sequence.Append(HOTween.To(
 					transform, 
 					maxDelta / 50, 
 					new TweenParms().Prop("position", futurePos).Ease(EaseType.EaseInCubic)));
 			}
 			
-			notes.Play();
+			sequence.Play();
 		}
 		else
 		{
