@@ -12,7 +12,7 @@ public class AdaptUIContainer : MonoBehaviour
     private float _sclAdapt = 0f;
     private float camSize_prev = 0f;
 
-    public float baseUICamSize = 768f;
+    public float baseUICamSize = MgCommonUtils.baseOrtographicSizeToUI;
     public float sensitivityCamSize = 1e-1f;
     [Tooltip("Если true то применяется алгоритм позиционирования контейнера")]
     public bool shiftAtDeltaCamSize = true;

@@ -16,7 +16,7 @@ public class MgResizerX : MonoBehaviour
     /// <summary>
     /// < - basic camSize Ortho Size UI
     /// </summary>
-    private float baseUICamSize = 768f;
+    private float baseUICamSize = MgCommonUtils.baseOrtographicSizeToUI;
     private float baseUIScale = 1.5f;
 
     private void GetBaseCamSize()
