@@ -49,7 +49,7 @@ namespace EngineObjects
 			
 			BounceTime=0f;
 			bBouncing=true;
-			Omega=NumOfBounceCycles*2*3.1415927f;
+			Omega=NumOfBounceCycles*2*Mathf.PI;
 			BounceAmplitude=_BounceAmplitude;
 			BounceDuration=_BounceDuration;
 			Decrement=_Decrement;
@@ -69,7 +69,7 @@ namespace EngineObjects
 			
 			BouncingObjects.Add(this);
 
-            GeneralGameObject ggObj = new GeneralGameObject(this);
+            new GeneralGameObject(this);
 		}
 		
 		public static void Bounce()
@@ -145,7 +145,7 @@ namespace EngineObjects
 		
 		public static void CreateStandardBounceObj(GameObject gObj)
 		{
-			BouncingObj sbd=new BouncingObj(gObj,
+			new BouncingObj(gObj,
 										            2f,
 										            0.1f,
 										            1.5f,

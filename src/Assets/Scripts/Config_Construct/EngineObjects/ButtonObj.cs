@@ -70,7 +70,6 @@ namespace EngineObjects
 			gObj.AddComponent<MeshFilter>();
 
 			MeshFilter meshF = gObj.GetComponent<MeshFilter>();
-			Rect rTmp = new Rect(0, 0, wdt, hgt);
 			meshF.sharedMesh = MeshUtils.CreateRectMesh(wdt, hgt);
 			meshF.sharedMesh.name = gObj.name;
             
@@ -109,7 +108,6 @@ namespace EngineObjects
 			gObj.AddComponent<MeshFilter>();
 
 			MeshFilter meshF = gObj.GetComponent<MeshFilter>();
-			Rect rTmp = new Rect(0, 0, wdt, hgt);
 			meshF.sharedMesh = MeshUtils.CreateRectMesh(wdt, hgt);
 			meshF.sharedMesh.name = gObj.name;
 
@@ -153,10 +151,10 @@ namespace EngineObjects
 			if (CreatedObjects.ContainsKey(ObjectName))
 			{
 				GameObject gObj = CreatedObjects[ObjectName];
-				string sTmp1 = gObj.GetComponent<Renderer>().sharedMaterial.mainTexture.name.Trim();
-				string sTmp2 = System.IO.Path.GetFileNameWithoutExtension(PathToObjTexture).Trim();
+				string CreatedTexName = gObj.GetComponent<Renderer>().sharedMaterial.mainTexture.name.Trim();
+				string WantedTexName = System.IO.Path.GetFileNameWithoutExtension(PathToObjTexture).Trim();
 
-				if (sTmp1 == sTmp2)
+				if (CreatedTexName == WantedTexName)
 				{
 					gO = CreatedObjects[ObjectName];
 				}
@@ -172,15 +170,11 @@ namespace EngineObjects
 				ButtonsList = new Dictionary<GameObject, ButtonObjParams>();
 			}
 
-			ButtonObjParams btnPrms = null;
-
-			btnPrms = CreateButtonObj(
+			return CreateButtonObj(
 				gO,
 				BtnArea,
 				ButtonGroup,
 				BtnType);
-
-			return btnPrms;
 		}
 
 
@@ -250,7 +244,7 @@ namespace EngineObjects
 				}
 				if (!GeneralGameObject.GeneralObjectsList.ContainsKey(gObj))
 				{
-					GeneralGameObject grptObj = new GeneralGameObject(btnPrms);
+					new GeneralGameObject(btnPrms);
 				}
 			}
 
