@@ -22,7 +22,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
     private const string cpResFolder = "UI/CP";
 
     private const string cpSubFolderWithSlash = cpSubFolder + "/";
-    private const string cpResFolderWithSplash = cpResFolder + "/";
+    private const string cpResFolderWithSlash = cpResFolder + "/";
 
     public bool isBackgroundWorker = true;
     public bool isAccessToRunUpdate = true;
@@ -193,7 +193,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
         }
         else
         {
-            return cpResFolderWithSplash + imageName;
+            return cpResFolderWithSlash + imageName;
         }
     }
 
@@ -390,7 +390,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
         _remoteCPConfigUri = _remoteCPUri + "/" + Application.platform + cpConfigFile;
 
         _localCPAppConfigUri = Application.persistentDataPath + "/" + AppSettings.Instance.appInfo.ActiveAppTypeStr + cpSubFolderWithSlash;
-        _localCPResConfigUri = cpResFolderWithSplash + cpConfigName;
+        _localCPResConfigUri = cpResFolderWithSlash + cpConfigName;
 
         UpdateState = DLCLoader.LoadingState.Ready;
 
