@@ -324,10 +324,10 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
     {
         switch (actionName)
         {
-            case "CPAppInfoLoader" :
+            case CPAppInfoLoader.actionName :
                 DoRemoteUpdateConfig(actionState);
                 break;
-            case "CPAppImagesLoader" :
+            case CPAppImagesLoader.actionName :
                 DoRemoteUpdateImages(actionState);
                 break;
             default :
