@@ -218,9 +218,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
         {
             _appDataHolder = new CP31AppDataHolder();
         }
-        bool status = appDataHolder.ParseJSON(localCPConfigUri, true);
-
-        return status;
+        return appDataHolder.ParseJSON(localCPConfigUri, true);
     }
 
     private IEnumerator BackgroundWorker()
@@ -265,8 +263,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
                 UpdateState = DLCLoader.LoadingState.Ready;
                 break;
             case DLCLoader.ActionState.AfterDone:
-                CP31AppDataHolder dataHolder = appDataHolderNew;
-                if (!dataHolder.ParseJSON(localNewCPConfigUri, false))
+                if (!appDataHolderNew.ParseJSON(localNewCPConfigUri, false))
                 {
                     UpdateState = DLCLoader.LoadingState.Ready;
                     return;
@@ -290,8 +287,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
                 UpdateState = DLCLoader.LoadingState.Ready;
                 break;
             case DLCLoader.ActionState.AfterDone:
-                CP31AppDataHolder dataHolder = appDataHolderNew;
-                if (dataHolder.SafeParseNewJSON())
+                if (appDataHolderNew.SafeParseNewJSON())
                 {
                     if (_appDataHolder != null)
                     {
