@@ -25,20 +25,20 @@ public class CPAppHotInfo : ButtonWidget
     public int UpdateAppInfo()
     {
         this._cpState = GlobalSingletonBehaviourStd<CPStateController>.Instance;
-        GameObject child = this.gameObject.FindChild("iconHot");
-        if (child == null)
+        GameObject goIconHot = this.gameObject.FindChild("iconHot");
+        if (goIconHot == null)
         {
             return 1;
         }
 
-        GameObject child1 = this.gameObject.FindChild("textHot");
-        if (child1 == null)
+        GameObject goTextHot = this.gameObject.FindChild("textHot");
+        if (goTextHot == null)
         {
             return 2;
         }
 
-        GameObject child2 = this.gameObject.FindChild("textDescript");
-        child.SetActive(true);
+        GameObject goTextDescript = this.gameObject.FindChild("textDescript");
+        goIconHot.SetActive(true);
 
         CP31AppDataHolder holder = this._cpState.appDataHolder;
         CP31AppInfo appInfo = holder.ActiveBanner;
@@ -53,55 +53,55 @@ public class CPAppHotInfo : ButtonWidget
         this.shortBundleId = appInfo.shortBundleId;
 
         Texture2D bannerIcon = this._cpState.SmartLoadImage(appInfo.bannerIcon);
-        child.GetComponent<Renderer>().material.mainTexture = bannerIcon;
+        goIconHot.GetComponent<Renderer>().material.mainTexture = bannerIcon;
         if (bannerIcon == Texture2D.blackTexture)
         {
-            var targetParent = child.transform.parent;
+            var targetParent = goIconHot.transform.parent;
             if (targetParent)
             {
                 targetParent.gameObject.SetActive(false);
             }
             else
             {
-                child.SetActive(false);
+                goIconHot.SetActive(false);
             }
             rc = -1;
         }
 
         if (appInfo.langInfo != null && appInfo.langInfo.bannerText != null)
         {
-            TextMesh textMesh = child1.GetComponent<TextMesh>();
+            TextMesh textMesh = goTextHot.GetComponent<TextMesh>();
             if (textMesh)
             {
                 textMesh.text = appInfo.langInfo.bannerText.h1;
-                child1.transform.localPosition = appInfo.langInfo.bannerText.h1Position;
+                goTextHot.transform.localPosition = appInfo.langInfo.bannerText.h1Position;
                 if (string.IsNullOrEmpty(textMesh.text))
                 {
                     rc = -2;
                 }
             }
 
-            if (child2)
+            if (goTextDescript)
             {
-                textMesh = child2.GetComponent<TextMesh>();
+                textMesh = goTextDescript.GetComponent<TextMesh>();
                 if (textMesh)
                 {
                     textMesh.text = appInfo.langInfo.bannerText.h2;
-                    child2.transform.localPosition = appInfo.langInfo.bannerText.h2Position;
+                    goTextDescript.transform.localPosition = appInfo.langInfo.bannerText.h2Position;
                 }
             }
 
-            GameObject child3 = this.gameObject.FindChild("screenshot");
-            if (child3)
+            GameObject goScreenshot = this.gameObject.FindChild("screenshot");
+            if (goScreenshot)
             {
-                Texture2D texture2D = this._cpState.SmartLoadImage(appInfo.screenshot);
-                if (texture2D != Texture2D.blackTexture)
+                Texture2D screenshot = this._cpState.SmartLoadImage(appInfo.screenshot);
+                if (screenshot != Texture2D.blackTexture)
                 {
-                    child3.GetComponent<Renderer>().material.mainTexture = texture2D;
+                    goScreenshot.GetComponent<Renderer>().material.mainTexture = screenshot;
                 }
                 else
                 {
-                    child3.SetActive(false);
+                    goScreenshot.SetActive(false);
                     rc = -4;
                 }
             }
@@ -141,12 +141,12 @@ public class CPAppHotInfo : ButtonWidget
         {
             GlobalSingletonBehaviourStd<AppState>.Instance.parentalGateSvc.CreateUIView(p =>
             {
-                string eventName1 = this._cpState.cpUIViewTypeName;
-                Dictionary<string, object> parameters1 = new Dictionary<string, object>();
+                string openEventName = this._cpState.cpUIViewTypeName;
+                Dictionary<string, object> openParameters = new Dictionary<string, object>();
 
-                parameters1.Add("action", "openHot");
-                parameters1.Add("bundleId", this.shortBundleId);
-                Analytics.CustomEvent(eventName1, parameters1);
+                openParameters.Add("action", "openHot");
+                openParameters.Add("bundleId", this.shortBundleId);
+                Analytics.CustomEvent(openEventName, openParameters);
 
                 Application.OpenURL(this.GetUri());
             });
