@@ -158,16 +158,16 @@ public class CPUIViewManager : BaseBehavior {
 
     private IEnumerator AsyncResizeUIWidgets()
     {
-        var v1 = transform.position;
+        var position = transform.position;
         var hide_plane = 2f * workCamera.farClipPlane;
-        v1.z += hide_plane;
-        transform.position = v1;
+        position.z += hide_plane;
+        transform.position = position;
         for (var i = 0; i < waitFrameByResize; i++)
             yield return null;
 
         ResizeUIWidgets();
-        v1.z -= hide_plane;
-        transform.position = v1;
+        position.z -= hide_plane;
+        transform.position = position;
     }
 
     private void ResizeUIWidgets()
