@@ -48,8 +48,8 @@ public class CPUIViewManager : BaseBehavior {
     private float _minY, _maxY;
     private Vector3 _smoothDelta;
     private bool _smoothIsMoving;
-    private List<GameObject> _cpAppItemList = new List<GameObject>(42);
- 	private List<GameObject> _appItemList = new List<GameObject>(42);
+    private List<GameObject> _cpAppItemList = new List<GameObject>(CP31AppDataHolder.capacityAppItem);
+ 	private List<GameObject> _appItemList = new List<GameObject>(CP31AppDataHolder.capacityAppItem);
 	private Transform _itemControllerTfm;
 
     private bool lockAppItemController
