@@ -7,7 +7,7 @@ public class CPTopPanelResizer : MonoBehaviour
     public Camera workCamera;
     public MageAppAspectRatio[] aspectPosCorrect;
     
-    private float baseUICamSize = 768;
+    private float baseUICamSize = MgCommonUtils.baseOrtographicSizeToUI;
 
     private void GetBaseCamSize()
     {
