@@ -36,9 +36,7 @@ public class SupportButton : BaseOpenUrlButton
         headerInfo.Append(" GPU_MEM " + SystemInfo.graphicsMemorySize);
 
         headerInfo.Append(";DUID_").Append(SystemInfo.deviceUniqueIdentifier);
-        var uri = AppSettings.Instance.UI.UrlSupport + Uri.EscapeDataString(headerInfo.ToString()) + "#support_form";
-  
-        return uri;
+        return AppSettings.Instance.UI.UrlSupport + Uri.EscapeDataString(headerInfo.ToString()) + "#support_form";
     }
 }
 [DisallowMultipleComponent]
