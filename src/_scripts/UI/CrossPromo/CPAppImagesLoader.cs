@@ -66,7 +66,7 @@ public class CPAppImagesLoader : DLCLoader
         {
             this._localUri = GlobalSingletonBehaviourStd<CPStateController>.Instance.localNewCPUri;
         }
-        UnityTask.Run(new Action(this.DoAfterLoadingPackageAsync));
+        UnityTask.Run(this.DoAfterLoadingPackageAsync);
     }
 
     void DoAfterLoadingPackageAsync()
