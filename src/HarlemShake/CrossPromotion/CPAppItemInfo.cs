@@ -47,15 +47,15 @@ public class CPAppItemInfo : MonoBehaviour {
 			}
 		}
 
-        var d = CPStateController.Instance.appDataHolder;
-        if (d == null || d.Apps == null)
+        var holder = CPStateController.Instance.appDataHolder;
+        if (holder == null || holder.Apps == null)
         {
             this.gameObject.SetActive(false);
 	        return -10;
         }
         CP31AppInfo info = null;
-        if (indexItem >=0 && indexItem < d.Apps.Count)
-            info = d.Apps[indexItem];
+        if (indexItem >=0 && indexItem < holder.Apps.Count)
+            info = holder.Apps[indexItem];
         if (info == null)
         {
 	        this.gameObject.SetActive(false);
