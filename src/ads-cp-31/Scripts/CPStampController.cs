@@ -139,9 +139,9 @@ public class CPStampController : ButtonWidget
                 {
                     if (_stampEnabled)
                     {
-                        bool _sw =  _stateController.stampState.show && _stateController.stampState.enabled;
-                        _animator.SetBool(animIsShowing, _sw);
-                        if (_sw)
+                        bool _isShowing =  _stateController.stampState.show && _stateController.stampState.enabled;
+                        _animator.SetBool(animIsShowing, _isShowing);
+                        if (_isShowing)
                         {
                             timeBounce = UnityEngine.Random.Range(timeInShown*0.3f, timeInShown*0.71f);
                             yield return new WaitForSeconds(timeBounce);
