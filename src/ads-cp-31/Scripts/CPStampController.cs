@@ -448,8 +448,8 @@ public class CPStampController : ButtonWidget
                                 p =>
                                 {
                                     //detect link touch
-                                    var _formatType = GetType().Name;
-                                    Analytics.CustomEvent(_formatType,new Dictionary<string, object>
+                                    var _eventName = GetType().Name;
+                                    Analytics.CustomEvent(_eventName,new Dictionary<string, object>
                                     {
                                         {"action", "openStore"}
                                     });
@@ -459,8 +459,8 @@ public class CPStampController : ButtonWidget
                 else
                 {
                     //detect link touch
-                    var _formatType = GetType().Name;
-                    Analytics.CustomEvent(_formatType,new Dictionary<string, object>
+                    var _eventName = GetType().Name;
+                    Analytics.CustomEvent(_eventName,new Dictionary<string, object>
                     {
                         {"action", "openStore"}
                     });
