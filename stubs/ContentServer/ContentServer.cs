@@ -79,8 +79,8 @@ public static class ContentServer
                 if (log != null) log(request[0] + " " + host + target + " " + status);
                 string head = "HTTP/1.1 " + status + "\r\nContent-Type: " + (file.EndsWith(".png") ? "image/png" : file.EndsWith(".json") ? "application/json" : "text/plain")
                     + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
-                byte[] h = Encoding.ASCII.GetBytes(head);
-                stream.Write(h, 0, h.Length);
+                byte[] headBytes = Encoding.ASCII.GetBytes(head);
+                stream.Write(headBytes, 0, headBytes.Length);
                 stream.Write(body, 0, body.Length);
             }
             catch (IOException) { }
