@@ -48,8 +48,8 @@ public class CPUIViewManager : BaseBehavior {
     private float _minY, _maxY;
     private Vector3 _smoothDelta;
     private bool _smoothIsMoving;
-    private List<GameObject> _cpAppItemList = new List<GameObject>(42);
- 	private List<GameObject> _appItemList = new List<GameObject>(42);
+    private List<GameObject> _cpAppItemList = new List<GameObject>(CP31AppDataHolder.capacityAppItem);
+ 	private List<GameObject> _appItemList = new List<GameObject>(CP31AppDataHolder.capacityAppItem);
 	private Transform _itemControllerTfm;
 
     private bool lockAppItemController
@@ -158,16 +158,16 @@ public class CPUIViewManager : BaseBehavior {
 
     private IEnumerator AsyncResizeUIWidgets()
     {
-        var v1 = transform.position;
+        var position = transform.position;
         var hide_plane = 2f * workCamera.farClipPlane;
-        v1.z += hide_plane;
-        transform.position = v1;
+        position.z += hide_plane;
+        transform.position = position;
         for (var i = 0; i < waitFrameByResize; i++)
             yield return null;
 
         ResizeUIWidgets();
-        v1.z -= hide_plane;
-        transform.position = v1;
+        position.z -= hide_plane;
+        transform.position = position;
     }
 
     private void ResizeUIWidgets()

@@ -139,9 +139,9 @@ public class CPStampController : ButtonWidget
                 {
                     if (_stampEnabled)
                     {
-                        bool _sw =  _stateController.stampState.show && _stateController.stampState.enabled;
-                        _animator.SetBool(animIsShowing, _sw);
-                        if (_sw)
+                        bool _isShowing =  _stateController.stampState.show && _stateController.stampState.enabled;
+                        _animator.SetBool(animIsShowing, _isShowing);
+                        if (_isShowing)
                         {
                             timeBounce = UnityEngine.Random.Range(timeInShown*0.3f, timeInShown*0.71f);
                             yield return new WaitForSeconds(timeBounce);
@@ -448,8 +448,8 @@ public class CPStampController : ButtonWidget
                                 p =>
                                 {
                                     //detect link touch
-                                    var _formatType = GetType().Name;
-                                    Analytics.CustomEvent(_formatType,new Dictionary<string, object>
+                                    var _eventName = GetType().Name;
+                                    Analytics.CustomEvent(_eventName,new Dictionary<string, object>
                                     {
                                         {"action", "openStore"}
                                     });
@@ -459,8 +459,8 @@ public class CPStampController : ButtonWidget
                 else
                 {
                     //detect link touch
-                    var _formatType = GetType().Name;
-                    Analytics.CustomEvent(_formatType,new Dictionary<string, object>
+                    var _eventName = GetType().Name;
+                    Analytics.CustomEvent(_eventName,new Dictionary<string, object>
                     {
                         {"action", "openStore"}
                     });

@@ -22,7 +22,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
     private const string cpResFolder = "UI/CP";
 
     private const string cpSubFolderWithSlash = cpSubFolder + "/";
-    private const string cpResFolderWithSplash = cpResFolder + "/";
+    private const string cpResFolderWithSlash = cpResFolder + "/";
 
     public bool isBackgroundWorker = true;
     public bool isAccessToRunUpdate = true;
@@ -193,7 +193,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
         }
         else
         {
-            return cpResFolderWithSplash + imageName;
+            return cpResFolderWithSlash + imageName;
         }
     }
 
@@ -218,9 +218,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
         {
             _appDataHolder = new CP31AppDataHolder();
         }
-        bool status = appDataHolder.ParseJSON(localCPConfigUri, true);
-
-        return status;
+        return appDataHolder.ParseJSON(localCPConfigUri, true);
     }
 
     private IEnumerator BackgroundWorker()
@@ -265,8 +263,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
                 UpdateState = DLCLoader.LoadingState.Ready;
                 break;
             case DLCLoader.ActionState.AfterDone:
-                CP31AppDataHolder dataHolder = appDataHolderNew;
-                if (!dataHolder.ParseJSON(localNewCPConfigUri, false))
+                if (!appDataHolderNew.ParseJSON(localNewCPConfigUri, false))
                 {
                     UpdateState = DLCLoader.LoadingState.Ready;
                     return;
@@ -290,8 +287,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
                 UpdateState = DLCLoader.LoadingState.Ready;
                 break;
             case DLCLoader.ActionState.AfterDone:
-                CP31AppDataHolder dataHolder = appDataHolderNew;
-                if (dataHolder.SafeParseNewJSON())
+                if (appDataHolderNew.SafeParseNewJSON())
                 {
                     if (_appDataHolder != null)
                     {
@@ -324,10 +320,10 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
     {
         switch (actionName)
         {
-            case "CPAppInfoLoader" :
+            case CPAppInfoLoader.actionName :
                 DoRemoteUpdateConfig(actionState);
                 break;
-            case "CPAppImagesLoader" :
+            case CPAppImagesLoader.actionName :
                 DoRemoteUpdateImages(actionState);
                 break;
             default :
@@ -390,7 +386,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController>
         _remoteCPConfigUri = _remoteCPUri + "/" + Application.platform + cpConfigFile;
 
         _localCPAppConfigUri = Application.persistentDataPath + "/" + AppSettings.Instance.appInfo.ActiveAppTypeStr + cpSubFolderWithSlash;
-        _localCPResConfigUri = cpResFolderWithSplash + cpConfigName;
+        _localCPResConfigUri = cpResFolderWithSlash + cpConfigName;
 
         UpdateState = DLCLoader.LoadingState.Ready;
 
