@@ -22,16 +22,16 @@ public class ButtonCreator : MonoBehaviour
     {
 		#region 
 		bButtonCreated=true;
-		bool bShowMessage=true;
+		bool bNoTexture=true;
 		
 		if (gameObject.GetComponent<Renderer>()!=null && gameObject.GetComponent<Renderer>().sharedMaterial!=null && gameObject.GetComponent<Renderer>().sharedMaterial.mainTexture!=null)
 		{
-			bShowMessage=false;
+			bNoTexture=false;
 			
 			btnObj=ButtonObj.CreateButtonObj(gameObject,AreaType, ButtonGroup, BtnType, new Rect(), RadioButtonGroupName);
 		}
 		
-		if (bShowMessage)
+		if (bNoTexture)
 		{
 			BoxCollider boxCollider=gameObject.GetComponent<BoxCollider>();
 			if (boxCollider!=null)
